@@ -117,6 +117,7 @@ namespace TelteNix
                     items.Add(prodImagen);
                     ProductoNombre[Igr] = productos[Igr].ProductoNombre.ToString();
                     ProdEstado[Igr] = productos[Igr].ProdEstado.ToString();
+                    Pvp1[Igr] = productos[Igr].Pvp1.ToString();
                     ProductId[Igr] = productos[Igr].ProductoId.ToString();
                 }
                 // Only ID, state, name and PVP1 are written for edits, with no image or other

@@ -13,17 +13,17 @@ namespace TelteNix
         #region "INITIALIZERS"
         /// <summary>
         /// The values are written to static members of EntidadesUtiles, so they apply to every
-        /// later connection in the process. An empty srv picks the built-in defaults and ignores
-        /// the other three arguments.
+        /// later connection in the process. An empty srv takes the settings DB_SERVER, DB_USER,
+        /// DB_PASSWORD and DB_NAME, or the built-in defaults, and ignores the other three arguments.
         /// </summary>
         public Prelogin(string srv="", string usrName = "", string usrPass = "", string bdName = "")
         {
             if (String.IsNullOrEmpty(srv))
             {
-                EntidadesUtiles.SrvName = @"SQL5075.site4now.net";
-                EntidadesUtiles.UsrLog = "<DB_USER>";
-                EntidadesUtiles.UsrPass = "<DB_PASSWORD>";
-                EntidadesUtiles.NombreBaseDatos = "<DB_NAME>";
+                EntidadesUtiles.SrvName = Environment.GetEnvironmentVariable("DB_SERVER") ?? @"SQL5075.site4now.net";
+                EntidadesUtiles.UsrLog = Environment.GetEnvironmentVariable("DB_USER") ?? "<DB_USER>";
+                EntidadesUtiles.UsrPass = Environment.GetEnvironmentVariable("DB_PASSWORD") ?? "<DB_PASSWORD>";
+                EntidadesUtiles.NombreBaseDatos = Environment.GetEnvironmentVariable("DB_NAME") ?? "<DB_NAME>";
             }
             else
             {
