@@ -539,7 +539,7 @@ namespace TelteNix
                             entCliente.ClienteId = (int)sqlReader["CLIENTE_ID"];
                             entCliente.ClientCodVer  = sqlReader["CODIGO_VALIDAR"].ToString();
                             entCliente.PaisId = (int)sqlReader["PAIS_ID"];
-                            entCliente.ProvinciaId = (int)sqlReader["PAIS_ID"];
+                            entCliente.ProvinciaId = (int)sqlReader["PROV_ID"];
                             
                         }
                         sqlReader.Close();
@@ -683,6 +683,7 @@ namespace TelteNix
                             entCliente.PostLongitud = (decimal)sqlReader["DIR_LONG"];
                             entCliente.ProvinciaId = (int)sqlReader["PROV_ID"];
                             entCliente.MunId = (int)sqlReader["MUN_ID"];
+                            entCliente.DireccionId = (int)sqlReader["DIRECCION_ID"];
                             entCliente.ProvinciaNombre = sqlReader["PROV_NOMBRE"].ToString();
                             entCliente.PaisNombre = sqlReader["PAIS_NOMB"].ToString();
                             entCliente.municipioNombre = sqlReader["MUNICIPIO_NOMBRE"].ToString();
