@@ -460,7 +460,7 @@ namespace TelteNix
                         {
                             mensajero.Email = dataReader["MENSAJERO_EMAIL"].ToString();
                             mensajero.MensajeroNombre = dataReader["MENSAJERO_NOMBRE"].ToString().ToUpper();
-                            mensajero.MensPass = dataReader["MENSAJERO_PASS"].ToString().ToUpper();
+                            mensajero.MensPass = dataReader["MENSAJERO_PASS"].ToString();
                             mensajero.MensEstadoId = (int)dataReader["MENSAJERO_ESTADO_ID"];
                             mensajero.MensajeroErrMessg = "0";
                         }
@@ -724,7 +724,7 @@ namespace TelteNix
                         cmd.Parameters.Add("@ERR", SqlDbType.Int).Direction = ParameterDirection.Output;
                         conexion.Open();
                         cmd.ExecuteNonQuery();
-                        mensatotaReturn = cmd.Parameters["@ERR"].Value.ToString();
+                        err = (int)cmd.Parameters["@ERR"].Value;
                     }
                 }
                 catch (SqlException ex)
@@ -793,7 +793,7 @@ namespace TelteNix
                         cmd.Parameters.Add("@ERR", SqlDbType.Int).Direction = ParameterDirection.Output;
                         conexion.Open();
                         cmd.ExecuteNonQuery();
-                        mensatotaReturn = cmd.Parameters["@ERR"].Value.ToString();
+                        err = (int)cmd.Parameters["@ERR"].Value;
                     }
                 }
                 catch (SqlException ex)
