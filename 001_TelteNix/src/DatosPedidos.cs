@@ -823,8 +823,7 @@ namespace TelteNix
         /// <returns></returns>
         public List<Ordenes> ConsultaOrdenes(int ordenId = 0, int clienteId = 0, int negocioId = 0)
         {
-            // Only client, business, state, amount and date are mapped. The order id is not read
-            // back into the entity.
+            // Id, client, business, state, amount and date are mapped.
             List<Ordenes> lstOrdenes = new List<Ordenes>();
 
             Complementos objC = new Complementos();
@@ -848,6 +847,7 @@ namespace TelteNix
                             while (iRead.Read())
                             {
                                 Ordenes oEntidad = new Ordenes();
+                                oEntidad.OrdenId = (int)iRead["ORDEN_ID"];
                                 oEntidad.ClienteId = (int)iRead["CLIENTE_ID"];
                                 oEntidad.NegocioId = (int)iRead["NEGOCIO_ID"];
                                 oEntidad.Estado = (int)iRead["ESTADO_ID"];
