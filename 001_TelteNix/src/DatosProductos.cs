@@ -90,10 +90,9 @@ namespace TelteNix
                             productos.ProductoNegocioId = (int)sqlReader["PRODUCTO_NEGOCIO_ID"];
                             productos.NegocioId = (int)sqlReader["NEGOCIO_ID"];
                             // DBNull.ToString() returns "", so this test skips null images before
-                            // the byte[] cast. The image is loaded only when sinImagen is true,
-                            // which is the default; pass false to leave ProdImagen unset for every
-                            // row.
-                            if (sinImagen != false && sqlReader["PRODUCTO_IMAG"].ToString() != "")
+                            // the byte[] cast. sinImagen (true by default) asks the procedure to
+                            // leave the image out, so it is loaded only when sinImagen is false.
+                            if (sinImagen == false && sqlReader["PRODUCTO_IMAG"].ToString() != "")
                             {
                                 productos.ProdImagen = (byte[])sqlReader["PRODUCTO_IMAG"];
                             }
@@ -553,16 +552,16 @@ namespace TelteNix
                         conn.Open();
                         cmd.ExecuteNonQuery();
 
-                        resulTransaccion = cmd.Parameters["@ERR"].Value.ToString() + " --hola";
+                        resulTransaccion = cmd.Parameters["@ERR"].Value.ToString();
                     }
                 }
                 catch (SqlException ex)
                 {
-                    resulTransaccion = ex.Message + " --hola";
+                    resulTransaccion = ex.Message;
                 }
                 catch (Exception ex)
                 {
-                    resulTransaccion = ex.Message + " --hola";
+                    resulTransaccion = ex.Message;
                 }
 
                 return resulTransaccion;
