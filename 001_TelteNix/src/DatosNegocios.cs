@@ -1121,7 +1121,7 @@ namespace TelteNix
                         myCommand.Parameters.Add("@NEG_RATING", SqlDbType.Decimal).Value = entNegocio.Rating;
                         myCommand.Parameters.Add("@NEG_TELEFONO", SqlDbType.VarChar).Value = entNegocio.Telefono;
                         myCommand.Parameters.Add("@NEG_EMAIL", SqlDbType.VarChar).Value = entNegocio.Email;
-                        myCommand.Parameters.Add("@NEG_FB_WAPP", SqlDbType.VarChar).Value = entNegocio.Email;
+                        myCommand.Parameters.Add("@NEG_FB_WAPP", SqlDbType.VarChar).Value = entNegocio.FbWapp;
                         myCommand.Parameters.Add("@NEG_PASSWORD", SqlDbType.VarChar).Value = entNegocio.NegicioPassword;
                         myCommand.Parameters.Add("@NEG_ESTADO_ID", SqlDbType.Int).Value = entNegocio.NegocioEstadoId;
                         myCommand.Parameters.Add("@NEG_IMPORTE_ASOCIADO_VANTA", SqlDbType.Decimal).Value = entNegocio.NegocioImporteAsosciadoVenta;
@@ -1373,7 +1373,7 @@ namespace TelteNix
                         myCommand.Parameters.Add("@NEG_RATING", SqlDbType.Decimal).Value = entNegocio.Rating;
                         myCommand.Parameters.Add("@NEG_TELEFONO", SqlDbType.VarChar).Value = entNegocio.Telefono;
                         myCommand.Parameters.Add("@NEG_EMAIL", SqlDbType.VarChar).Value = entNegocio.Email;
-                        myCommand.Parameters.Add("@NEG_FB_WAPP", SqlDbType.VarChar).Value = entNegocio.Email;
+                        myCommand.Parameters.Add("@NEG_FB_WAPP", SqlDbType.VarChar).Value = entNegocio.FbWapp;
                         myCommand.Parameters.Add("@NEG_IMPORTE_ASOCIADO_VANTA", SqlDbType.Decimal).Value = entNegocio.NegocioImporteAsosciadoVenta;
                         myCommand.Parameters.Add("@NEG_IMPORTE_INICIO_ENVIO", SqlDbType.Decimal).Value = entNegocio.NegocioImporteInicioEnvio;
                         myCommand.Parameters.Add("@NEG_IMPORT_INI_KM_SINCOSTO_EXT", SqlDbType.Decimal).Value = entNegocio.NegocioImpCantInicialKmSinCostoExt;
