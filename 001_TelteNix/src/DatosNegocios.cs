@@ -1468,8 +1468,8 @@ namespace TelteNix
                         myCommand.Connection = conn;
                         myCommand.CommandText = agregaHorarioAbreCierraNegocio;
                         myCommand.CommandType = CommandType.StoredProcedure;
-                        myCommand.Parameters.Add("@HORA_ACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.AbrirTime;
-                        myCommand.Parameters.Add("@HORA_DESACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.CerrarTime;
+                        myCommand.Parameters.Add("@HORA_ACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.AbrirTime.TimeOfDay;
+                        myCommand.Parameters.Add("@HORA_DESACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.CerrarTime.TimeOfDay;
                         myCommand.Parameters.Add("@NEGOCIO_ID", SqlDbType.Int).Value = entAbrCerr.NegocioId;
 
                         conn.Open();
@@ -1503,8 +1503,8 @@ namespace TelteNix
                         myCommand.CommandText = actualizaCerrarNegocio;
                         myCommand.CommandType = CommandType.StoredProcedure;
                         myCommand.Parameters.Add("@NEG_HORA_ID", SqlDbType.Int).Value = entAbrCerr.NegocioHoraId;
-                        myCommand.Parameters.Add("@HORA_ACTIVAR", SqlDbType.Time).Value = entAbrCerr.AbrirTime;
-                        myCommand.Parameters.Add("@HORA_DESACTIVAR", SqlDbType.Time).Value = entAbrCerr.CerrarTime;
+                        myCommand.Parameters.Add("@HORA_ACTIVAR", SqlDbType.Time).Value = entAbrCerr.AbrirTime.TimeOfDay;
+                        myCommand.Parameters.Add("@HORA_DESACTIVAR", SqlDbType.Time).Value = entAbrCerr.CerrarTime.TimeOfDay;
                         myCommand.Parameters.Add("@NEGOCIO_ID", SqlDbType.Int).Value = entAbrCerr.NegocioId;
 
                         conn.Open();
