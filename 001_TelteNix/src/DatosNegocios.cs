@@ -80,15 +80,15 @@ namespace TelteNix
 
                             if (negId != 0)
                             {
-                                if (entNegocio.SumaImportePedido != 0)
-                                {
-                                    entNegocio.PorcientoSumaImportePedido = entNegocio.SumaImportePedido * 5 / 100;
-                                }
                                 entNegocio.ImportePedido = (decimal)drResult["IMPORTE"];
                                 entNegocio.FechaSolicitado = (DateTime)drResult["FECHA_SOLICITADO"];
                                 entNegocio.PedidoImporteTransport = (decimal)drResult["PEDIDO_IMPORTE_TRSPORT"];
                                 entNegocio.PedidoDireccionEntrega = drResult["DIRECC_ENTREGA"].ToString();
                                 entNegocio.SumaImportePedido = entNegocio.SumaImportePedido + entNegocio.ImportePedido;
+                                if (entNegocio.SumaImportePedido != 0)
+                                {
+                                    entNegocio.PorcientoSumaImportePedido = entNegocio.SumaImportePedido * 5 / 100;
+                                }
                                 entNegocio.PedidoDistanciaRecorrida = (decimal)drResult["DISTANCIA"];
                                 entNegocio.NegocioDireccion = drResult["PAIS_NOMB"].ToString() + ", " +
                                                               drResult["MUN_NOMBRE"].ToString() + ", " +
@@ -1468,8 +1468,8 @@ namespace TelteNix
                         myCommand.Connection = conn;
                         myCommand.CommandText = agregaHorarioAbreCierraNegocio;
                         myCommand.CommandType = CommandType.StoredProcedure;
-                        myCommand.Parameters.Add("@HORA_ACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.AbrirTime.TimeOfDay;
-                        myCommand.Parameters.Add("@HORA_DESACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.CerrarTime.TimeOfDay;
+                        myCommand.Parameters.Add("@HORA_ACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.AbrirTime;
+                        myCommand.Parameters.Add("@HORA_DESACTIVAR", SqlDbType.DateTime).Value = entAbrCerr.CerrarTime;
                         myCommand.Parameters.Add("@NEGOCIO_ID", SqlDbType.Int).Value = entAbrCerr.NegocioId;
 
                         conn.Open();
