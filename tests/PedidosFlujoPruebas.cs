@@ -58,7 +58,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void FlujoDelMensajero_VeLosQueEsperanAceptaMarcaVistoYLosMueve()
+        public void FlujoDelMensajeroVeLosQueEsperanAceptaMarcaVistoYLosMueve()
         {
             string provincia = Ambiente.Unico("prov");
             int negocio = NuevoNegocio(provincia).id, otroNegocio = NuevoNegocio(Ambiente.Unico("prov")).id;
@@ -96,7 +96,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void Reglas_AceptarDosVecesOtroMensajeroYPedidosQueNoSonSuyos()
+        public void ReglasAceptarDosVecesOtroMensajeroYPedidosQueNoSonSuyos()
         {
             int negocio = NuevoNegocio(Ambiente.Unico("prov")).id, cliente = NuevoCliente(Ambiente.Unico("cli"));
             int mensA = NuevoMensajero(Ambiente.Unico("men")), mensB = NuevoMensajero(Ambiente.Unico("men"));
@@ -122,7 +122,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void Reportes_ListanLosPedidosEntreDosFechasPorMensajeroYConPlataforma()
+        public void ReportesListanLosPedidosEntreDosFechasPorMensajeroYConPlataforma()
         {
             var (negocio, negNombre) = NuevoNegocio(Ambiente.Unico("prov"));
             string cliNombre = Ambiente.Unico("cli"), mensNombre = Ambiente.Unico("men");
@@ -149,7 +149,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void VentasYConciliacionDelNegocio_PorHoraPorDiaYEntreFechas()
+        public void VentasYConciliacionDelNegocioPorHoraPorDiaYEntreFechas()
         {
             var (negocio, negNombre) = NuevoNegocio(Ambiente.Unico("prov"));
             int cliente = NuevoCliente(Ambiente.Unico("cli"));
@@ -177,7 +177,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void MasVendidos_DeUnaProvinciaConLaCantidadVendida()
+        public void MasVendidosDeUnaProvinciaConLaCantidadVendida()
         {
             string provincia = Ambiente.Unico("prov"), otraProvincia = Ambiente.Unico("prov");
             int negocio = NuevoNegocio(provincia).id, cliente = NuevoCliente(Ambiente.Unico("cli"));

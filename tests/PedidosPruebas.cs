@@ -65,7 +65,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void OrdenesDePago_SeAgreganCambianYConsultan()
+        public void OrdenesDePagoSeAgreganCambianYConsultan()
         {
             int negocio = NuevoNegocio(), otroNegocio = NuevoNegocio();
             int cliente = NuevoCliente(Ambiente.Unico("cli"), "5311");
@@ -85,7 +85,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void Pedido_SeAgregaConSusLineasYEstasSeReemplazan()
+        public void PedidoSeAgregaConSusLineasYEstasSeReemplazan()
         {
             int negocio = NuevoNegocio();
             int categoria = int.Parse(new DatosCategoriaProductos().AgregarCategorias(negocio, "Comidas"));
@@ -111,7 +111,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void Pedidos_SeConsultanCompletosYEnFormaCheck()
+        public void PedidosSeConsultanCompletosYEnFormaCheck()
         {
             string nombre = Ambiente.Unico("ana");
             int negocio = NuevoNegocio(), cliente = NuevoCliente(nombre, "5313");
@@ -141,7 +141,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void PedidosDelCliente_SeAcotanPorFechas()
+        public void PedidosDelClienteSeAcotanPorFechas()
         {
             int negocio = NuevoNegocio();
             int cliente = NuevoCliente(Ambiente.Unico("eva"), "5314"), otro = NuevoCliente(Ambiente.Unico("luis"), "5315");
@@ -157,7 +157,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void EstadoDeUnPedido_TraeNombresYFotos_YLosEstadosVienenDelEsquema()
+        public void EstadoDeUnPedidoTraeNombresYFotosYLosEstadosVienenDelEsquema()
         {
             int negocio = NuevoNegocio(), cliente = NuevoCliente(Ambiente.Unico("rosa"), "5316");
             string mensajeroNombre = Ambiente.Unico("men");
@@ -175,7 +175,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void BusquedaGestor_DaLasDireccionesDeEntregaDeLosClientesQueCoinciden()
+        public void BusquedaGestorDaLasDireccionesDeEntregaDeLosClientesQueCoinciden()
         {
             int negocio = NuevoNegocio();
             string nombre = Ambiente.Unico("Marta"), movil = "59" + Ambiente.Unico("").Substring(0, 8);
@@ -190,7 +190,7 @@ namespace Pruebas
         }
 
         [Fact]
-        public void Reglas_FiltroDeNegocio_PedidoSinLineas_YDetalleQueNoSePuedeGenerar()
+        public void ReglasFiltroDeNegocioPedidoSinLineasYDetalleQueNoSePuedeGenerar()
         {
             int negocio = NuevoNegocio(), otroNegocio = NuevoNegocio(), cliente = NuevoCliente(Ambiente.Unico("teo"), "5318");
             int vacio = Agrega(NuevoPedido(negocio, cliente, 0, Dia, "Calle 1"), new List<PedidosDetalles>());
