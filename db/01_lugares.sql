@@ -57,6 +57,53 @@ BEGIN
     SELECT m.MUN_ID INTO mun_id FROM MUNICIPIOS m WHERE m.PROV_ID = fn_ubica_lugar.prov_id AND m.MUN_NOMBRE = p_mun;
 END $$;
 
+-- Ids de pais, provincia y municipio de una direccion: los que llegan, o si falta alguno y
+-- llegan los nombres, los que fn_ubica_lugar halla o agrega. Un id 0 queda nulo.
+CREATE FUNCTION fn_lugar_direccion(p_pais integer, p_prov integer, p_mun integer,
+    p_pais_nomb varchar, p_prov_nomb varchar, p_mun_nomb varchar,
+    OUT pais_id integer, OUT prov_id integer, OUT mun_id integer)
+LANGUAGE plpgsql AS $$
+BEGIN
+    IF 0 IN (coalesce(p_pais, 0), coalesce(p_prov, 0), coalesce(p_mun, 0))
+       AND coalesce(p_pais_nomb, '') <> '' AND coalesce(p_prov_nomb, '') <> '' AND coalesce(p_mun_nomb, '') <> '' THEN
+        SELECT l.pais_id, l.prov_id, l.mun_id INTO pais_id, prov_id, mun_id
+        FROM fn_ubica_lugar(p_pais_nomb, p_prov_nomb, p_mun_nomb) l;
+    ELSE
+        pais_id := nullif(p_pais, 0);
+        prov_id := nullif(p_prov, 0);
+        mun_id := nullif(p_mun, 0);
+    END IF;
+END $$;
+
+-- Agrega la direccion de un cliente, un mensajero o un negocio (el dueno que llega) y da su id.
+CREATE FUNCTION fn_agrega_direccion(p_clnt integer, p_mensj integer, p_neg integer,
+    p_pais integer, p_prov integer, p_mun integer, p_pais_nomb varchar, p_prov_nomb varchar, p_mun_nomb varchar,
+    p_calle varchar, p_calle_1 varchar, p_calle_2 varchar, p_numero varchar, p_apto_num varchar,
+    p_lat numeric, p_long numeric)
+RETURNS integer LANGUAGE sql AS $$
+    INSERT INTO DIRECCION (DIR_CLNT_ID, DIR_MENSJ_ID, DIR_NEG_ID, PAIS_ID, PROV_ID, MUN_ID, CALLE, CALLE_1, CALLE_2,
+        NUMERO, APTO_NUM, DIR_LAT, DIR_LONG)
+    SELECT p_clnt, p_mensj, p_neg, l.pais_id, l.prov_id, l.mun_id, p_calle, p_calle_1, p_calle_2,
+        p_numero, p_apto_num, coalesce(p_lat, 0), coalesce(p_long, 0)
+    FROM fn_lugar_direccion(p_pais, p_prov, p_mun, p_pais_nomb, p_prov_nomb, p_mun_nomb) l
+    RETURNING DIRECCION_ID
+$$;
+
+-- Cambia una direccion por su id; lo que llega nulo (o un id de lugar 0) queda como estaba.
+CREATE FUNCTION fn_cambia_direccion(p_direccion_id integer,
+    p_pais integer, p_prov integer, p_mun integer, p_pais_nomb varchar, p_prov_nomb varchar, p_mun_nomb varchar,
+    p_calle varchar, p_calle_1 varchar, p_calle_2 varchar, p_numero varchar, p_apto_num varchar,
+    p_lat numeric, p_long numeric)
+RETURNS void LANGUAGE sql AS $$
+    UPDATE DIRECCION d SET PAIS_ID = coalesce(l.pais_id, d.PAIS_ID), PROV_ID = coalesce(l.prov_id, d.PROV_ID),
+        MUN_ID = coalesce(l.mun_id, d.MUN_ID), CALLE = coalesce(p_calle, d.CALLE),
+        CALLE_1 = coalesce(p_calle_1, d.CALLE_1), CALLE_2 = coalesce(p_calle_2, d.CALLE_2),
+        NUMERO = coalesce(p_numero, d.NUMERO), APTO_NUM = coalesce(p_apto_num, d.APTO_NUM),
+        DIR_LAT = coalesce(p_lat, d.DIR_LAT), DIR_LONG = coalesce(p_long, d.DIR_LONG)
+    FROM fn_lugar_direccion(p_pais, p_prov, p_mun, p_pais_nomb, p_prov_nomb, p_mun_nomb) l
+    WHERE d.DIRECCION_ID = p_direccion_id
+$$;
+
 INSERT INTO PAIS (PAIS_NOMBRE) VALUES ('Cuba');
 INSERT INTO PROVINCIAS (PAIS_ID, PROV_NOMBRE) VALUES (1, 'La Habana'), (1, 'Matanzas'), (1, 'Villa Clara');
 INSERT INTO MUNICIPIOS (PROV_ID, MUN_NOMBRE) VALUES

@@ -72,6 +72,15 @@ LEFT JOIN PAIS p ON p.PAIS_ID = d.PAIS_ID
 LEFT JOIN PROVINCIAS v ON v.PROV_ID = d.PROV_ID
 LEFT JOIN MUNICIPIOS m ON m.MUN_ID = d.MUN_ID;
 
+-- Si el negocio esta en el pais y la provincia dados por id o por nombre (0 o '': cualquiera).
+CREATE FUNCTION fn_negocio_en_region(n V_NEGOCIOS, p_pais integer, p_prov integer, p_pais_nomb varchar,
+    p_prov_nomb varchar)
+RETURNS boolean LANGUAGE sql AS $$
+    SELECT (coalesce(p_pais, 0) = 0 OR n.PAIS_ID = p_pais) AND (coalesce(p_prov, 0) = 0 OR n.PROV_ID = p_prov)
+       AND (coalesce(p_pais_nomb, '') = '' OR lower(n.PAIS_NOMBR) = lower(p_pais_nomb))
+       AND (coalesce(p_prov_nomb, '') = '' OR lower(n.PROVINCIA_NOMBR) = lower(p_prov_nomb))
+$$;
+
 -- Registra un negocio y su direccion; los lugares llegan por id o, con ids 0, por nombre.
 CREATE FUNCTION sp_add_NEGOCIOS(
     NEG_NOMBRE varchar DEFAULT '', NEG_LOGO bytea DEFAULT NULL,
@@ -89,16 +98,7 @@ CREATE FUNCTION sp_add_NEGOCIOS(
     OUT NEGOCIO_ID integer, OUT ERR integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_variable
-DECLARE
-    l record;
 BEGIN
-    IF pais_id_ex > 0 THEN
-        SELECT pais_id_ex AS pais_id, prov_id_ex AS prov_id, mun_id_ex AS mun_id INTO l;
-    ELSIF pais_nomb_ex <> '' AND prov_nombre_ex <> '' AND mun_nombre_ex <> '' THEN
-        SELECT * INTO l FROM fn_ubica_lugar(pais_nomb_ex, prov_nombre_ex, mun_nombre_ex);
-    ELSE
-        SELECT NULL::integer AS pais_id, NULL::integer AS prov_id, NULL::integer AS mun_id INTO l;
-    END IF;
     INSERT INTO NEGOCIOS (NEG_NOMBRE, NEG_LOGO, NEG_POSITION_LONG, NEG_POSITION_LAT, NEG_DESCRIPCION,
         TIPO_CAT_ID, NEG_RATING, NEG_TELEFONO, NEG_EMAIL, NEG_FB_WAPP, NEG_PASSWORD, NEG_ESTADO_ID,
         NEG_IMPORTE_ASOCIADO_VANTA, NEG_IMPORTE_INICIO_ENVIO, NEG_IMPORT_INI_KM_SINCOSTO_EXT)
@@ -107,10 +107,8 @@ BEGIN
         coalesce(nullif(neg_estado_id, 0), 1),
         neg_importe_asociado_vanta, neg_importe_inicio_envio, neg_import_ini_km_sincosto_ext)
     RETURNING NEGOCIOS.NEGOCIO_ID INTO negocio_id;
-    INSERT INTO DIRECCION (DIR_NEG_ID, PAIS_ID, PROV_ID, MUN_ID, CALLE, CALLE_1, CALLE_2, NUMERO, APTO_NUM,
-        DIR_LAT, DIR_LONG)
-    VALUES (negocio_id, l.pais_id, l.prov_id, l.mun_id, calle_ex, calle_1_ex, calle_2_ex, numero_ex, apto_num_ex,
-        dir_lat_ex, dir_long_ex);
+    PERFORM fn_agrega_direccion(NULL, NULL, negocio_id, pais_id_ex, prov_id_ex, mun_id_ex, pais_nomb_ex,
+        prov_nombre_ex, mun_nombre_ex, calle_ex, calle_1_ex, calle_2_ex, numero_ex, apto_num_ex, dir_lat_ex, dir_long_ex);
     err := 0;
 END $$;
 
@@ -133,8 +131,6 @@ CREATE FUNCTION sp_upd_NEGOCIOS(
     OUT ERR_EX integer)
 LANGUAGE plpgsql AS $$
 #variable_conflict use_variable
-DECLARE
-    l record;
 BEGIN
     UPDATE NEGOCIOS n SET
         NEG_NOMBRE = coalesce(neg_nombre, n.NEG_NOMBRE), NEG_LOGO = coalesce(neg_logo, n.NEG_LOGO),
@@ -152,21 +148,9 @@ BEGIN
         err_ex := 1;
         RETURN;
     END IF;
-    IF pais_id_ex > 0 THEN
-        SELECT pais_id_ex AS pais_id, prov_id_ex AS prov_id, mun_id_ex AS mun_id INTO l;
-    ELSIF pais_nomb_ex <> '' AND prov_nombre_ex <> '' AND mun_nombre_ex <> '' THEN
-        SELECT * INTO l FROM fn_ubica_lugar(pais_nomb_ex, prov_nombre_ex, mun_nombre_ex);
-    ELSE
-        SELECT NULL::integer AS pais_id, NULL::integer AS prov_id, NULL::integer AS mun_id INTO l;
-    END IF;
-    UPDATE DIRECCION d SET
-        PAIS_ID = coalesce(l.pais_id, d.PAIS_ID), PROV_ID = coalesce(l.prov_id, d.PROV_ID),
-        MUN_ID = coalesce(l.mun_id, d.MUN_ID),
-        CALLE = coalesce(calle_ex, d.CALLE), CALLE_1 = coalesce(calle_1_ex, d.CALLE_1),
-        CALLE_2 = coalesce(calle_2_ex, d.CALLE_2), NUMERO = coalesce(numero_ex, d.NUMERO),
-        APTO_NUM = coalesce(apto_num_ex, d.APTO_NUM),
-        DIR_LAT = coalesce(dir_lat_ex, d.DIR_LAT), DIR_LONG = coalesce(dir_long_ex, d.DIR_LONG)
-    WHERE d.DIR_NEG_ID = negocio_id;
+    PERFORM fn_cambia_direccion(d.DIRECCION_ID, pais_id_ex, prov_id_ex, mun_id_ex, pais_nomb_ex, prov_nombre_ex,
+        mun_nombre_ex, calle_ex, calle_1_ex, calle_2_ex, numero_ex, apto_num_ex, dir_lat_ex, dir_long_ex)
+    FROM DIRECCION d WHERE d.DIR_NEG_ID = negocio_id;
     err_ex := 0;
 END $$;
 
@@ -229,10 +213,8 @@ CREATE FUNCTION sp_con_NEGOCIOS_PROV_PAIS(PAIS_ID integer DEFAULT 0, PROV_ID int
     SOLO_SERVICIOS boolean DEFAULT false)
 RETURNS SETOF V_NEGOCIOS LANGUAGE sql AS $$
     SELECT * FROM V_NEGOCIOS v
-    WHERE (sp_con_NEGOCIOS_PROV_PAIS.pais_id = 0 OR v.PAIS_ID = sp_con_NEGOCIOS_PROV_PAIS.pais_id)
-      AND (sp_con_NEGOCIOS_PROV_PAIS.prov_id = 0 OR v.PROV_ID = sp_con_NEGOCIOS_PROV_PAIS.prov_id)
-      AND (sp_con_NEGOCIOS_PROV_PAIS.pais_nomb = '' OR lower(v.PAIS_NOMBR) = lower(sp_con_NEGOCIOS_PROV_PAIS.pais_nomb))
-      AND (sp_con_NEGOCIOS_PROV_PAIS.prov_nombre = '' OR lower(v.PROVINCIA_NOMBR) = lower(sp_con_NEGOCIOS_PROV_PAIS.prov_nombre))
+    WHERE fn_negocio_en_region(v, sp_con_NEGOCIOS_PROV_PAIS.pais_id, sp_con_NEGOCIOS_PROV_PAIS.prov_id,
+          sp_con_NEGOCIOS_PROV_PAIS.pais_nomb, sp_con_NEGOCIOS_PROV_PAIS.prov_nombre)
       AND strpos(lower(v.NEG_NOMBRE), lower(sp_con_NEGOCIOS_PROV_PAIS.neg_nombre)) > 0
       AND (NOT sp_con_NEGOCIOS_PROV_PAIS.solo_servicios OR v.TIPO_CAT_SERVICIO)
     ORDER BY v.NEGOCIO_ID;
@@ -252,7 +234,7 @@ RETURNS SETOF T_NEGOCIOS_PROVINCIAS LANGUAGE sql AS $$
            v.NEG_IMPORTE_INICIO_ENVIO, v.TOKEN
     FROM V_NEGOCIOS v
     WHERE (sp_con_NEGOCIOS_PROVINCIAS.negocio_id = 0 OR v.NEGOCIO_ID = sp_con_NEGOCIOS_PROVINCIAS.negocio_id)
-      AND (sp_con_NEGOCIOS_PROVINCIAS.prov_nombre = '' OR lower(v.PROVINCIA_NOMBR) = lower(sp_con_NEGOCIOS_PROVINCIAS.prov_nombre))
+      AND fn_negocio_en_region(v, 0, 0, '', sp_con_NEGOCIOS_PROVINCIAS.prov_nombre)
       AND strpos(lower(v.NEG_NOMBRE), lower(sp_con_NEGOCIOS_PROVINCIAS.negocio_nombre)) > 0
       AND (NOT sp_con_NEGOCIOS_PROVINCIAS.solo_servicios OR v.TIPO_CAT_SERVICIO)
     ORDER BY v.NEGOCIO_ID;

@@ -64,17 +64,11 @@ CREATE FUNCTION sp_con_NEGOCIOS_BANNER(pais_id integer DEFAULT 0, prov_id intege
 RETURNS TABLE (NEGOCIO_ID integer, NEG_NOMBRE varchar, NEG_RATING numeric, ESTADO_NOMBRE varchar,
                NEG_IMAG_ID integer, IMAGEN bytea, IMAGEN_DESC varchar)
 LANGUAGE sql AS $$
-    SELECT n.NEGOCIO_ID, n.NEG_NOMBRE, n.NEG_RATING, e.ESTADO_NOMBRE, i.NEG_IMAG_ID, i.IMAGEN, i.IMAGEN_DESC
-    FROM NEGOCIOS n
+    SELECT n.NEGOCIO_ID, n.NEG_NOMBRE, n.NEG_RATING, n.ESTADO_NOMBRE, i.NEG_IMAG_ID, i.IMAGEN, i.IMAGEN_DESC
+    FROM V_NEGOCIOS n
     JOIN NEGOCIOS_IMAGENES i ON i.NEGOCIO_ID = n.NEGOCIO_ID
-    LEFT JOIN NEGOCIO_ESTADO e ON e.NEG_ESTADO_ID = n.NEG_ESTADO_ID
-    LEFT JOIN DIRECCION d ON d.DIR_NEG_ID = n.NEGOCIO_ID
-    LEFT JOIN PAIS p ON p.PAIS_ID = d.PAIS_ID
-    LEFT JOIN PROVINCIAS v ON v.PROV_ID = d.PROV_ID
-    WHERE (sp_con_NEGOCIOS_BANNER.pais_id = 0 OR d.PAIS_ID = sp_con_NEGOCIOS_BANNER.pais_id)
-      AND (sp_con_NEGOCIOS_BANNER.prov_id = 0 OR d.PROV_ID = sp_con_NEGOCIOS_BANNER.prov_id)
-      AND (sp_con_NEGOCIOS_BANNER.pais_nomb = '' OR lower(p.PAIS_NOMBRE) = lower(sp_con_NEGOCIOS_BANNER.pais_nomb))
-      AND (sp_con_NEGOCIOS_BANNER.prov_nombre = '' OR lower(v.PROV_NOMBRE) = lower(sp_con_NEGOCIOS_BANNER.prov_nombre))
+    WHERE fn_negocio_en_region(n, sp_con_NEGOCIOS_BANNER.pais_id, sp_con_NEGOCIOS_BANNER.prov_id,
+          sp_con_NEGOCIOS_BANNER.pais_nomb, sp_con_NEGOCIOS_BANNER.prov_nombre)
     ORDER BY n.NEGOCIO_ID, i.NEG_IMAG_ID
 $$;
 
@@ -134,14 +128,11 @@ RETURNS TABLE (NEG_HORA_ID integer, NEGOCIO_ID integer, NEG_NOMBRE varchar, HORA
                NEG_TELEFONO varchar, NEG_ESTADO_ID integer, ESTADO_NOMBRE varchar)
 LANGUAGE sql AS $$
     SELECT h.NEG_HORA_ID, n.NEGOCIO_ID, n.NEG_NOMBRE, h.HORA_ACTIVAR, h.HORA_DESACTIVAR,
-           n.NEG_TELEFONO, n.NEG_ESTADO_ID, e.ESTADO_NOMBRE
+           n.NEG_TELEFONO, n.NEG_ESTADO_ID, n.ESTADO_NOMBRE
     FROM NEGOCIOS_HORARIOS h
-    JOIN NEGOCIOS n ON n.NEGOCIO_ID = h.NEGOCIO_ID
-    LEFT JOIN NEGOCIO_ESTADO e ON e.NEG_ESTADO_ID = n.NEG_ESTADO_ID
-    LEFT JOIN DIRECCION d ON d.DIR_NEG_ID = n.NEGOCIO_ID
-    LEFT JOIN PROVINCIAS v ON v.PROV_ID = d.PROV_ID
+    JOIN V_NEGOCIOS n ON n.NEGOCIO_ID = h.NEGOCIO_ID
     WHERE (sp_con_ABRIR_CERRAR_NEGOCIOS.negocio_id = 0 OR h.NEGOCIO_ID = sp_con_ABRIR_CERRAR_NEGOCIOS.negocio_id)
-      AND (sp_con_ABRIR_CERRAR_NEGOCIOS.prov_nombre = '' OR lower(v.PROV_NOMBRE) = lower(sp_con_ABRIR_CERRAR_NEGOCIOS.prov_nombre))
+      AND fn_negocio_en_region(n, 0, 0, '', sp_con_ABRIR_CERRAR_NEGOCIOS.prov_nombre)
     ORDER BY n.NEGOCIO_ID, h.HORA_ACTIVAR, h.NEG_HORA_ID
 $$;
 

@@ -55,29 +55,19 @@ CREATE FUNCTION sp_add_CLIENTES(nombre_clnt varchar DEFAULT '', telefono_fijo va
     mun_nombre_ex varchar DEFAULT '', pais_nomb_ex varchar DEFAULT '',
     OUT cliente_id integer, OUT err integer)
 LANGUAGE plpgsql AS $$
-DECLARE
-    v_pais integer := NULLIF(sp_add_CLIENTES.pais_id_ex, 0);
-    v_prov integer := NULLIF(sp_add_CLIENTES.prov_id_ex, 0);
-    v_mun  integer := NULLIF(sp_add_CLIENTES.mun_id_ex, 0);
-    v_dir  integer;
 BEGIN
-    IF v_pais IS NULL AND sp_add_CLIENTES.pais_nomb_ex <> '' AND sp_add_CLIENTES.prov_nombre_ex <> ''
-       AND sp_add_CLIENTES.mun_nombre_ex <> '' THEN
-        SELECT u.pais_id, u.prov_id, u.mun_id INTO v_pais, v_prov, v_mun
-        FROM fn_ubica_lugar(sp_add_CLIENTES.pais_nomb_ex, sp_add_CLIENTES.prov_nombre_ex, sp_add_CLIENTES.mun_nombre_ex) u;
-    END IF;
     INSERT INTO CLIENTES AS c (NOMBRE_CLNT, TELEFONO_FIJO, TELEFONO_MOV, EMAIL, WHATSAPP, CLNT_VALIDADO, CLNT_IMAGE, CLNT_PASS)
     VALUES (COALESCE(sp_add_CLIENTES.nombre_clnt, ''), COALESCE(sp_add_CLIENTES.telefono_fijo, ''),
             COALESCE(sp_add_CLIENTES.telefono_mov, ''), COALESCE(sp_add_CLIENTES.email, ''),
             COALESCE(sp_add_CLIENTES.whatsapp, ''), COALESCE(sp_add_CLIENTES.clnt_validado, false),
             sp_add_CLIENTES.clnt_image, COALESCE(sp_add_CLIENTES.clnt_pass, ''))
     RETURNING c.CLIENTE_ID INTO sp_add_CLIENTES.cliente_id;
-    INSERT INTO DIRECCION AS d (DIR_CLNT_ID, PAIS_ID, PROV_ID, MUN_ID, CALLE, CALLE_1, CALLE_2, NUMERO, APTO_NUM, DIR_LAT, DIR_LONG)
-    VALUES (sp_add_CLIENTES.cliente_id, v_pais, v_prov, v_mun, sp_add_CLIENTES.calle_ex, sp_add_CLIENTES.calle_1_ex,
-            sp_add_CLIENTES.calle_2_ex, sp_add_CLIENTES.numero_ex, sp_add_CLIENTES.apto_num_ex,
-            COALESCE(sp_add_CLIENTES.dir_lat_ext, 0), COALESCE(sp_add_CLIENTES.dir_long_ex, 0))
-    RETURNING d.DIRECCION_ID INTO v_dir;
-    UPDATE CLIENTES c SET DIRECCION_ID = v_dir WHERE c.CLIENTE_ID = sp_add_CLIENTES.cliente_id;
+    UPDATE CLIENTES c SET DIRECCION_ID = fn_agrega_direccion(sp_add_CLIENTES.cliente_id, NULL, NULL,
+            sp_add_CLIENTES.pais_id_ex, sp_add_CLIENTES.prov_id_ex, sp_add_CLIENTES.mun_id_ex,
+            sp_add_CLIENTES.pais_nomb_ex, sp_add_CLIENTES.prov_nombre_ex, sp_add_CLIENTES.mun_nombre_ex,
+            sp_add_CLIENTES.calle_ex, sp_add_CLIENTES.calle_1_ex, sp_add_CLIENTES.calle_2_ex,
+            sp_add_CLIENTES.numero_ex, sp_add_CLIENTES.apto_num_ex, sp_add_CLIENTES.dir_lat_ext, sp_add_CLIENTES.dir_long_ex)
+    WHERE c.CLIENTE_ID = sp_add_CLIENTES.cliente_id;
     err := 0;
 END $$;
 
@@ -165,17 +155,11 @@ LANGUAGE sql AS $$
         CLNT_IMAGE = COALESCE(sp_udp_CLIENTES.clnt_image, c.CLNT_IMAGE),
         CLNT_PASS = COALESCE(sp_udp_CLIENTES.clnt_pass, c.CLNT_PASS)
     WHERE c.CLIENTE_ID = sp_udp_CLIENTES.cliente_id;
-    UPDATE DIRECCION d SET
-        PAIS_ID = COALESCE(NULLIF(sp_udp_CLIENTES.pais_id_ex, 0), d.PAIS_ID),
-        PROV_ID = COALESCE(NULLIF(sp_udp_CLIENTES.prov_id_ex, 0), d.PROV_ID),
-        MUN_ID = COALESCE(NULLIF(sp_udp_CLIENTES.mun_id_ex, 0), d.MUN_ID),
-        CALLE = COALESCE(sp_udp_CLIENTES.calle_ex, d.CALLE),
-        CALLE_1 = COALESCE(sp_udp_CLIENTES.calle_1_ex, d.CALLE_1),
-        CALLE_2 = COALESCE(sp_udp_CLIENTES.calle_2_ex, d.CALLE_2),
-        NUMERO = COALESCE(sp_udp_CLIENTES.numero_ex, d.NUMERO),
-        APTO_NUM = COALESCE(sp_udp_CLIENTES.apto_num_ex, d.APTO_NUM),
-        DIR_LAT = COALESCE(sp_udp_CLIENTES.dir_lat_ex, d.DIR_LAT),
-        DIR_LONG = COALESCE(sp_udp_CLIENTES.dir_long_ex, d.DIR_LONG)
+    SELECT fn_cambia_direccion(d.DIRECCION_ID, sp_udp_CLIENTES.pais_id_ex, sp_udp_CLIENTES.prov_id_ex,
+        sp_udp_CLIENTES.mun_id_ex, NULL, NULL, NULL, sp_udp_CLIENTES.calle_ex, sp_udp_CLIENTES.calle_1_ex,
+        sp_udp_CLIENTES.calle_2_ex, sp_udp_CLIENTES.numero_ex, sp_udp_CLIENTES.apto_num_ex,
+        sp_udp_CLIENTES.dir_lat_ex, sp_udp_CLIENTES.dir_long_ex)
+    FROM DIRECCION d
     WHERE d.DIR_CLNT_ID = sp_udp_CLIENTES.cliente_id
       AND d.DIRECCION_ID = COALESCE(NULLIF(sp_udp_CLIENTES.direccion_id, 0),
                                     (SELECT c.DIRECCION_ID FROM CLIENTES c WHERE c.CLIENTE_ID = sp_udp_CLIENTES.cliente_id));
@@ -187,23 +171,13 @@ CREATE FUNCTION sp_add_DIRECCION(pais_id integer DEFAULT 0, prov_id integer DEFA
     calle varchar DEFAULT NULL, calle_1 varchar DEFAULT NULL, calle_2 varchar DEFAULT NULL, numero varchar DEFAULT NULL,
     apto_num varchar DEFAULT NULL, dir_lat numeric DEFAULT 0, dir_long numeric DEFAULT 0, dir_clnt_id integer DEFAULT 0,
     prov_nombre varchar DEFAULT '', mun_nombre varchar DEFAULT '', pais_nomb varchar DEFAULT '', OUT err integer)
-LANGUAGE plpgsql AS $$
-DECLARE
-    v_pais integer := NULLIF(sp_add_DIRECCION.pais_id, 0);
-    v_prov integer := NULLIF(sp_add_DIRECCION.prov_id, 0);
-    v_mun  integer := NULLIF(sp_add_DIRECCION.mun_id, 0);
-BEGIN
-    IF v_pais IS NULL AND sp_add_DIRECCION.pais_nomb <> '' AND sp_add_DIRECCION.prov_nombre <> ''
-       AND sp_add_DIRECCION.mun_nombre <> '' THEN
-        SELECT u.pais_id, u.prov_id, u.mun_id INTO v_pais, v_prov, v_mun
-        FROM fn_ubica_lugar(sp_add_DIRECCION.pais_nomb, sp_add_DIRECCION.prov_nombre, sp_add_DIRECCION.mun_nombre) u;
-    END IF;
-    INSERT INTO DIRECCION (DIR_CLNT_ID, PAIS_ID, PROV_ID, MUN_ID, CALLE, CALLE_1, CALLE_2, NUMERO, APTO_NUM, DIR_LAT, DIR_LONG)
-    VALUES (sp_add_DIRECCION.dir_clnt_id, v_pais, v_prov, v_mun, sp_add_DIRECCION.calle, sp_add_DIRECCION.calle_1,
-            sp_add_DIRECCION.calle_2, sp_add_DIRECCION.numero, sp_add_DIRECCION.apto_num,
-            COALESCE(sp_add_DIRECCION.dir_lat, 0), COALESCE(sp_add_DIRECCION.dir_long, 0));
-    err := 0;
-END $$;
+LANGUAGE sql AS $$
+    SELECT fn_agrega_direccion(sp_add_DIRECCION.dir_clnt_id, NULL, NULL, sp_add_DIRECCION.pais_id,
+        sp_add_DIRECCION.prov_id, sp_add_DIRECCION.mun_id, sp_add_DIRECCION.pais_nomb, sp_add_DIRECCION.prov_nombre,
+        sp_add_DIRECCION.mun_nombre, sp_add_DIRECCION.calle, sp_add_DIRECCION.calle_1, sp_add_DIRECCION.calle_2,
+        sp_add_DIRECCION.numero, sp_add_DIRECCION.apto_num, sp_add_DIRECCION.dir_lat, sp_add_DIRECCION.dir_long);
+    SELECT 0
+$$;
 
 -- Cambia una direccion del cliente por su DIRECCION_ID; un id de lugar 0 deja el guardado.
 CREATE FUNCTION sp_udp_DIRECCION(direccion_id integer, pais_id integer DEFAULT 0, prov_id integer DEFAULT 0,
@@ -211,17 +185,11 @@ CREATE FUNCTION sp_udp_DIRECCION(direccion_id integer, pais_id integer DEFAULT 0
     numero varchar DEFAULT NULL, apto_num varchar DEFAULT NULL, dir_lat numeric DEFAULT NULL,
     dir_long numeric DEFAULT NULL, dir_clnt_id integer DEFAULT 0, OUT err integer)
 LANGUAGE sql AS $$
-    UPDATE DIRECCION d SET
-        PAIS_ID = COALESCE(NULLIF(sp_udp_DIRECCION.pais_id, 0), d.PAIS_ID),
-        PROV_ID = COALESCE(NULLIF(sp_udp_DIRECCION.prov_id, 0), d.PROV_ID),
-        MUN_ID = COALESCE(NULLIF(sp_udp_DIRECCION.mun_id, 0), d.MUN_ID),
-        CALLE = COALESCE(sp_udp_DIRECCION.calle, d.CALLE),
-        CALLE_1 = COALESCE(sp_udp_DIRECCION.calle_1, d.CALLE_1),
-        CALLE_2 = COALESCE(sp_udp_DIRECCION.calle_2, d.CALLE_2),
-        NUMERO = COALESCE(sp_udp_DIRECCION.numero, d.NUMERO),
-        APTO_NUM = COALESCE(sp_udp_DIRECCION.apto_num, d.APTO_NUM),
-        DIR_LAT = COALESCE(sp_udp_DIRECCION.dir_lat, d.DIR_LAT),
-        DIR_LONG = COALESCE(sp_udp_DIRECCION.dir_long, d.DIR_LONG)
+    SELECT fn_cambia_direccion(d.DIRECCION_ID, sp_udp_DIRECCION.pais_id, sp_udp_DIRECCION.prov_id,
+        sp_udp_DIRECCION.mun_id, NULL, NULL, NULL, sp_udp_DIRECCION.calle, sp_udp_DIRECCION.calle_1,
+        sp_udp_DIRECCION.calle_2, sp_udp_DIRECCION.numero, sp_udp_DIRECCION.apto_num,
+        sp_udp_DIRECCION.dir_lat, sp_udp_DIRECCION.dir_long)
+    FROM DIRECCION d
     WHERE d.DIRECCION_ID = sp_udp_DIRECCION.direccion_id
       AND (COALESCE(sp_udp_DIRECCION.dir_clnt_id, 0) = 0 OR d.DIR_CLNT_ID = sp_udp_DIRECCION.dir_clnt_id);
     SELECT 0

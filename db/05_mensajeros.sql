@@ -63,24 +63,6 @@ LEFT JOIN PAIS pa ON pa.PAIS_ID = d.PAIS_ID
 LEFT JOIN PROVINCIAS pr ON pr.PROV_ID = d.PROV_ID
 LEFT JOIN MUNICIPIOS mu ON mu.MUN_ID = d.MUN_ID;
 
--- Ids de pais, provincia y municipio de una direccion: los que llegan, o si falta alguno y
--- llegan los nombres, los que fn_ubica_lugar halla o agrega.
-CREATE FUNCTION fn_mensajero_lugar(p_pais integer, p_prov integer, p_mun integer,
-    p_pais_nomb varchar, p_prov_nomb varchar, p_mun_nomb varchar,
-    OUT pais_id integer, OUT prov_id integer, OUT mun_id integer)
-LANGUAGE plpgsql AS $$
-BEGIN
-    IF 0 IN (coalesce(p_pais, 0), coalesce(p_prov, 0), coalesce(p_mun, 0))
-       AND coalesce(p_pais_nomb, '') <> '' AND coalesce(p_prov_nomb, '') <> '' AND coalesce(p_mun_nomb, '') <> '' THEN
-        SELECT l.pais_id, l.prov_id, l.mun_id INTO pais_id, prov_id, mun_id
-        FROM fn_ubica_lugar(p_pais_nomb, p_prov_nomb, p_mun_nomb) l;
-    ELSE
-        pais_id := nullif(p_pais, 0);
-        prov_id := nullif(p_prov, 0);
-        mun_id := nullif(p_mun, 0);
-    END IF;
-END $$;
-
 -- Registra un mensajero y su direccion; ERR 1 si el email ya es de otro mensajero. El DIRECCION_ID
 -- que llega no se usa aqui ni en sp_udp_MENSAJERO: la del mensajero es la de DIR_MENSJ_ID.
 CREATE FUNCTION sp_add_MENSAJERO(mensajero_nombre varchar DEFAULT NULL, numero_contrib varchar DEFAULT NULL,
@@ -94,8 +76,6 @@ CREATE FUNCTION sp_add_MENSAJERO(mensajero_nombre varchar DEFAULT NULL, numero_c
     pais_nomb_ex varchar DEFAULT NULL, prov_nombre_ex varchar DEFAULT NULL, mun_nombre_ex varchar DEFAULT NULL,
     OUT mensajero_id integer, OUT err integer)
 LANGUAGE plpgsql AS $$
-DECLARE
-    l record;
 BEGIN
     IF EXISTS (SELECT 1 FROM MENSAJERO m WHERE lower(m.MENSAJERO_EMAIL) = lower(sp_add_MENSAJERO.email)) THEN
         mensajero_id := 0;
@@ -109,11 +89,8 @@ BEGIN
         coalesce(sp_add_MENSAJERO.tipo_vehiculo_id, 0), coalesce(sp_add_MENSAJERO.municipio_id, 0),
         sp_add_MENSAJERO.email, sp_add_MENSAJERO.mensajero_pass)
     RETURNING m.MENSAJERO_ID INTO mensajero_id;
-    SELECT * INTO l FROM fn_mensajero_lugar(pais_id_ex, prov_id_ex, mun_id_ex, pais_nomb_ex, prov_nombre_ex, mun_nombre_ex);
-    INSERT INTO DIRECCION (DIR_MENSJ_ID, PAIS_ID, PROV_ID, MUN_ID, CALLE, CALLE_1, CALLE_2, NUMERO, APTO_NUM,
-        DIR_LAT, DIR_LONG)
-    VALUES (mensajero_id, l.pais_id, l.prov_id, l.mun_id, calle_ex, calle_1_ex, calle_2_ex, numero_ex, apto_num_ex,
-        coalesce(dir_lat_ext, 0), coalesce(dir_long_ex, 0));
+    PERFORM fn_agrega_direccion(NULL, mensajero_id, NULL, pais_id_ex, prov_id_ex, mun_id_ex, pais_nomb_ex,
+        prov_nombre_ex, mun_nombre_ex, calle_ex, calle_1_ex, calle_2_ex, numero_ex, apto_num_ex, dir_lat_ext, dir_long_ex);
     err := 0;
 END $$;
 
@@ -130,8 +107,6 @@ CREATE FUNCTION sp_udp_MENSAJERO(mensajero_id integer, mensajero_nombre varchar 
     pais_nomb_ex varchar DEFAULT NULL, prov_nombre_ex varchar DEFAULT NULL, mun_nombre_ex varchar DEFAULT NULL,
     OUT err_ex integer)
 LANGUAGE plpgsql AS $$
-DECLARE
-    l record;
 BEGIN
     UPDATE MENSAJERO m SET
         MENSAJERO_NOMBRE = coalesce(sp_udp_MENSAJERO.mensajero_nombre, m.MENSAJERO_NOMBRE),
@@ -146,13 +121,9 @@ BEGIN
         err_ex := 1;
         RETURN;
     END IF;
-    SELECT * INTO l FROM fn_mensajero_lugar(pais_id_ex, prov_id_ex, mun_id_ex, pais_nomb_ex, prov_nombre_ex, mun_nombre_ex);
-    UPDATE DIRECCION d SET PAIS_ID = coalesce(l.pais_id, d.PAIS_ID), PROV_ID = coalesce(l.prov_id, d.PROV_ID),
-        MUN_ID = coalesce(l.mun_id, d.MUN_ID), CALLE = coalesce(calle_ex, d.CALLE),
-        CALLE_1 = coalesce(calle_1_ex, d.CALLE_1), CALLE_2 = coalesce(calle_2_ex, d.CALLE_2),
-        NUMERO = coalesce(numero_ex, d.NUMERO), APTO_NUM = coalesce(apto_num_ex, d.APTO_NUM),
-        DIR_LAT = coalesce(dir_lat_ext, d.DIR_LAT), DIR_LONG = coalesce(dir_long_ex, d.DIR_LONG)
-    WHERE d.DIR_MENSJ_ID = sp_udp_MENSAJERO.mensajero_id;
+    PERFORM fn_cambia_direccion(d.DIRECCION_ID, pais_id_ex, prov_id_ex, mun_id_ex, pais_nomb_ex, prov_nombre_ex,
+        mun_nombre_ex, calle_ex, calle_1_ex, calle_2_ex, numero_ex, apto_num_ex, dir_lat_ext, dir_long_ex)
+    FROM DIRECCION d WHERE d.DIR_MENSJ_ID = sp_udp_MENSAJERO.mensajero_id;
     err_ex := 0;
 END $$;
 

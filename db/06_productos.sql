@@ -170,19 +170,13 @@ RETURNS TABLE(producto_id integer, produc_cat_id integer, categoria_nombre varch
     neg_nombre varchar, mun_nombre varchar, prov_nombre varchar, neg_logo bytea, producto_desc varchar, pvp1 numeric)
 LANGUAGE sql AS $$
     SELECT p.PRODUCTO_ID, p.PRODUC_CAT_ID, c.CATEGORIA_NOMBRE, p.PRODUCTO_ESTADO_ID, e.PRODUCTO_ESTADO_NOMBRE,
-        p.PRODUCTO_NOMBRE, p.NEGOCIO_ID, p.NEGOCIO_ID, n.NEG_NOMBRE, m.MUN_NOMBRE, v.PROV_NOMBRE, n.NEG_LOGO,
+        p.PRODUCTO_NOMBRE, p.NEGOCIO_ID, p.NEGOCIO_ID, n.NEG_NOMBRE, n.MUNICIPIO_NOMBRE, n.PROVINCIA_NOMBR, n.NEG_LOGO,
         p.PRODUCTO_DESC, p.PVP1
     FROM PRODUCTOS p
     JOIN PRODUCTOS_CATEGORIA c ON c.CATEGORIA_ID = p.PRODUC_CAT_ID
     JOIN PRODUCTO_ESTADO e ON e.PRODUCTO_ESTADO_ID = p.PRODUCTO_ESTADO_ID
-    JOIN NEGOCIOS n ON n.NEGOCIO_ID = p.NEGOCIO_ID
-    LEFT JOIN DIRECCION d ON d.DIR_NEG_ID = n.NEGOCIO_ID
-    LEFT JOIN MUNICIPIOS m ON m.MUN_ID = d.MUN_ID
-    LEFT JOIN PROVINCIAS v ON v.PROV_ID = d.PROV_ID
-    LEFT JOIN PAIS a ON a.PAIS_ID = v.PAIS_ID
-    WHERE ($1 = 0 OR d.PROV_ID = $1) AND ($2 = 0 OR v.PAIS_ID = $2)
-      AND (coalesce($3, '') = '' OR upper(v.PROV_NOMBRE) = upper($3))
-      AND (coalesce($4, '') = '' OR upper(a.PAIS_NOMBRE) = upper($4))
+    JOIN V_NEGOCIOS n ON n.NEGOCIO_ID = p.NEGOCIO_ID
+    WHERE fn_negocio_en_region(n, $2, $1, $4, $3)
       AND strpos(upper(p.PRODUCTO_NOMBRE), upper(coalesce($5, ''))) > 0
     ORDER BY p.PRODUCTO_NOMBRE, p.PRODUCTO_ID
 $$;
@@ -196,16 +190,12 @@ RETURNS TABLE(producto_id integer, produc_cat_id integer, categoria_nombre varch
     neg_nombre varchar, prov_nombre varchar, producto_desc varchar, pvp1 numeric, producto_imag bytea)
 LANGUAGE sql AS $$
     SELECT p.PRODUCTO_ID, p.PRODUC_CAT_ID, c.CATEGORIA_NOMBRE, p.PRODUCTO_ESTADO_ID, e.PRODUCTO_ESTADO_NOMBRE,
-        p.PRODUCTO_NOMBRE, p.NEGOCIO_ID, p.NEGOCIO_ID, n.NEG_NOMBRE, v.PROV_NOMBRE, p.PRODUCTO_DESC, p.PVP1,
+        p.PRODUCTO_NOMBRE, p.NEGOCIO_ID, p.NEGOCIO_ID, n.NEG_NOMBRE, n.PROVINCIA_NOMBR, p.PRODUCTO_DESC, p.PVP1,
         p.PRODUCTO_IMAG
     FROM PRODUCTOS p
     JOIN PRODUCTOS_CATEGORIA c ON c.CATEGORIA_ID = p.PRODUC_CAT_ID
     JOIN PRODUCTO_ESTADO e ON e.PRODUCTO_ESTADO_ID = p.PRODUCTO_ESTADO_ID
-    JOIN NEGOCIOS n ON n.NEGOCIO_ID = p.NEGOCIO_ID
-    LEFT JOIN DIRECCION d ON d.DIR_NEG_ID = n.NEGOCIO_ID
-    LEFT JOIN PROVINCIAS v ON v.PROV_ID = d.PROV_ID
-    LEFT JOIN PAIS a ON a.PAIS_ID = v.PAIS_ID
-    WHERE (coalesce($2, '') = '' OR upper(a.PAIS_NOMBRE) = upper($2))
-      AND (coalesce($3, '') = '' OR upper(v.PROV_NOMBRE) = upper($3))
+    JOIN V_NEGOCIOS n ON n.NEGOCIO_ID = p.NEGOCIO_ID
+    WHERE fn_negocio_en_region(n, 0, 0, $2, $3)
     ORDER BY CASE WHEN $1 THEN random() END, p.PRODUCTO_FECHA_ALTA DESC, p.PRODUCTO_ID DESC
 $$;
