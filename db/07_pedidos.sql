@@ -73,14 +73,14 @@ LANGUAGE sql AS $$
     RETURNING ORDEN_ID, 0;
 $$;
 
--- Cambia una orden: un llamador manda todos los campos, el otro solo el id y el estado.
+-- Cambia una orden: un llamador manda todos los campos, el otro solo el id y el estado; ERR 1 si no existe.
 CREATE FUNCTION sp_UPD_ORDEN(orden_id integer, estado_id integer, cliente_id integer DEFAULT NULL,
     negocio_id integer DEFAULT NULL, monto numeric DEFAULT NULL, OUT err integer)
 LANGUAGE sql AS $$
-    UPDATE ORDEN o SET ESTADO_ID = $2, CLIENTE_ID = coalesce($3, o.CLIENTE_ID),
+    WITH u AS (UPDATE ORDEN o SET ESTADO_ID = $2, CLIENTE_ID = coalesce($3, o.CLIENTE_ID),
         NEGOCIO_ID = coalesce($4, o.NEGOCIO_ID), MONTO = coalesce($5, o.MONTO)
-    WHERE o.ORDEN_ID = $1;
-    SELECT 0;
+        WHERE o.ORDEN_ID = $1 RETURNING 1)
+    SELECT CASE WHEN EXISTS (SELECT 1 FROM u) THEN 0 ELSE 1 END
 $$;
 
 -- Ordenes por id, cliente o negocio (0: cualquiera).

@@ -55,6 +55,7 @@ namespace Pruebas
                 NegocioImagenId = salon, NegocioId = negA, ImagenDescripcion = "terraza", NegocioImagen = new byte[] { 4, 5, 6 },
             }));
             Assert.Equal(0, datos.EliminaImagenesNegocio(fachada));
+            Assert.Equal(1, datos.EliminaImagenesNegocio(fachada));
 
             var quedan = datos.ConsultaNegociosImagenes(negA);
             Assert.Equal(salon, Assert.Single(quedan).NegocioImagenId);

@@ -112,7 +112,7 @@ namespace Pruebas
             Assert.Equal(0, datos.ConsultaPedidoPendienteMensajero(2, mensB).PedidoId);
             Assert.Equal("1", datos.ActualizaPedidoVistoMensajero(pedido, 0, mensB));
             Assert.Equal(1, datos.ConsultaPedidoVistoMensajero(pedido, mensA));
-            datos.ActualizaPedidoImporteExtra(pedido, 9m, 9m, mensB);
+            Assert.Equal("1", datos.ActualizaPedidoImporteExtra(pedido, 9m, 9m, mensB));
             Assert.Equal(0m, datos.ConsultaPedidos(pedidoId: pedido).Single().PedidoImporteExtra);
 
             // Entregado guarda la hora de entrega; un pedido que no existe da ERR 1.

@@ -76,8 +76,9 @@ namespace Pruebas
             Assert.Equal(new[] { (orden1, 120.5m), (orden2, 30m) }, delCliente.Select(o => (o.OrdenId, o.Monto)));
             Assert.All(delCliente, o => Assert.True(o.fecha > DateTime.Now.AddDays(-2)));
 
-            datos.ActualizaOrden(new Ordenes { OrdenId = orden1, ClienteId = cliente, NegocioId = negocio, Estado = 2, Monto = 99m });
-            datos.ActualizaOrden(orden2, 3);
+            Assert.Equal("0", datos.ActualizaOrden(new Ordenes { OrdenId = orden1, ClienteId = cliente, NegocioId = negocio, Estado = 2, Monto = 99m }));
+            Assert.Equal("0", datos.ActualizaOrden(orden2, 3));
+            Assert.Equal("1", datos.ActualizaOrden(int.MaxValue, 3));
             Ordenes o1 = Assert.Single(datos.ConsultaOrdenes(ordenId: orden1));
             Assert.Equal((2, 99m, negocio), (o1.Estado, o1.Monto, o1.NegocioId));
             Ordenes o2 = Assert.Single(datos.ConsultaOrdenes(negocioId: otroNegocio));
@@ -104,7 +105,8 @@ namespace Pruebas
             Assert.Equal(new[] { (id, 2m, "Pan & queso <grande>", 21m), (id, 1.5m, "Cafe", 27m) },
                 lineas.Select(l => (l.PedidoId, l.ProductoCatidad, l.ProductoNombre, l.ProdDetImporteTotal)));
 
-            datos.ActualizaPedidoPedido(id, Lineas((cafe, 3m, 4.25m, "Cafe doble"), (pan, 1m, 2m, "Pan")));
+            Assert.Equal("0", datos.ActualizaPedidoPedido(id, Lineas((cafe, 3m, 4.25m, "Cafe doble"), (pan, 1m, 2m, "Pan"))));
+            Assert.Equal("1", datos.ActualizaPedidoPedido(int.MaxValue, Lineas((pan, 1m, 2m, "Pan"))));
             lineas = datos.ConsultaPedidosDetalles(id, negocio);
             Assert.Equal(new[] { ("Cafe doble", 3m), ("Pan", 1m) }, lineas.Select(l => (l.ProductoNombre, l.ProductoCatidad)));
             Assert.Equal(14.75m, Assert.Single(datos.ConsultaPedidos(pedidoId: id)).PedidoImporte);

@@ -1581,7 +1581,7 @@ namespace TelteNix
                         conn.Open();
                         myCommand.ExecuteNonQuery();
 
-                        error = myCommand.Parameters["@ERR"].Value.ToString();
+                        retVal = (int)myCommand.Parameters["@ERR"].Value;
                     }
                 }
                 catch (Exception ex)

@@ -177,7 +177,7 @@ namespace TelteNix
                     resultado = ex.Message;
                 }
 
-                return PedidoId;
+                return resultado;
             }
 
         }
@@ -274,7 +274,7 @@ namespace TelteNix
                     resultado = ex.Message;
                 }
 
-                return SqlCon;
+                return resultado;
             }
 
         }
@@ -319,7 +319,7 @@ namespace TelteNix
                     resultado = ex.Message;
                 }
 
-                return SqlCon;
+                return resultado;
             }
 
         }
@@ -656,7 +656,6 @@ namespace TelteNix
         public string ActualizaPedidoImporteExtra(int pedidoId, decimal pctAsociadoVent, decimal pedidoImporteExtr, int mensajeroId = 0)
         {
             string resultado = string.Empty;
-            // The return value starts as "0" and changes only in the catch.
             string SqlCon = "0";
             Complementos objC = new Complementos();
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
@@ -676,6 +675,7 @@ namespace TelteNix
                             cn.Open();
                             cmd.ExecuteNonQuery();
                             resultado = cmd.Parameters["@ERR"].Value.ToString();
+                            SqlCon = resultado;
                         }
                     }
                     catch
