@@ -22,9 +22,9 @@ LANGUAGE sql AS $$
 $$;
 
 -- El mensajero acepta un pedido que espera mensajero: pasa a Aceptado y es suyo. ACEPTADO 1 si el
--- pedido es de este mensajero (tambien si ya lo habia aceptado: el llamador corre esto dos veces),
--- 0 si es de otro o ya no espera. Con MI_MENSAJERO el negocio se lo da a su propio mensajero, que
--- aun no lo ha visto (VISTO_MENSAJERO 0); si lo acepta el mismo mensajero, ya lo vio (1).
+-- pedido es de este mensajero (tambien si ya lo habia aceptado), 0 si es de otro o ya no espera.
+-- Con MI_MENSAJERO el negocio se lo da a su propio mensajero, que aun no lo ha visto
+-- (VISTO_MENSAJERO 0); si lo acepta el mismo mensajero, ya lo vio (1).
 CREATE FUNCTION sp_udp_MENSAJERO_ACEPTA_PEDIDO(pedidos_id integer, mensajero_id integer,
     mi_mensajero boolean DEFAULT false)
 RETURNS TABLE (ACEPTADO integer, DIR_ENT_LAT numeric, DIR_ENT_LONG numeric)

@@ -13,6 +13,11 @@ namespace Ejemplo
         public static void Main()
         {
             var paises = new DatosPais().ConsultaPaises();
+            if (paises == null)
+            {
+                Console.WriteLine("No se pudieron leer los paises.");
+                return;
+            }
             foreach (Pais pais in paises)
             {
                 Console.WriteLine("Pais " + pais.PaisId + ": " + pais.PaisNombre);

@@ -1,4 +1,5 @@
 using System;
+using PrideTro;
 using Xunit;
 
 // Prelogin escribe la conexion en miembros estaticos de EntidadesUtiles: las pruebas van una a una.
@@ -15,6 +16,24 @@ namespace Pruebas
         public static string Unico(string prefijo)
         {
             return prefijo + Guid.NewGuid().ToString("N").Substring(0, 10);
+        }
+
+        /// <summary>
+        /// Corre la llamada con una clave que la base rechaza, y luego devuelve la buena. El objeto
+        /// Datos* se crea antes: su constructor vuelve a poner la clave de los ajustes.
+        /// </summary>
+        public static T SinAcceso<T>(Func<T> llamada)
+        {
+            string clave = EntidadesUtiles.UsrPass;
+            EntidadesUtiles.UsrPass = clave + "x";
+            try
+            {
+                return llamada();
+            }
+            finally
+            {
+                EntidadesUtiles.UsrPass = clave;
+            }
         }
     }
 }

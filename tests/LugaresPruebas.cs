@@ -101,13 +101,15 @@ namespace Pruebas
         }
 
         [Fact]
-        public void ClaveEquivocadaDejaLaConsultaVacia()
+        public void ClaveEquivocadaHaceQueLaConsultaDevuelvaNull()
         {
             string clave = Environment.GetEnvironmentVariable("DB_PASSWORD");
             try
             {
                 Environment.SetEnvironmentVariable("DB_PASSWORD", clave + "x");
-                Assert.Empty(new DatosPais().ConsultaPaises());
+                var datos = new DatosPais();
+                Assert.Null(datos.ConsultaPaises());
+                Assert.Null(datos.ConsultaPaises(1));
             }
             finally
             {

@@ -96,7 +96,7 @@ namespace Pruebas
             Assert.Equal(0, datos.ConsultaMensajero(ana.Email, ana.MensPass.ToLower()).MensajeroId);
             Assert.Equal(0, datos.ConsultaMensajero(Ambiente.Unico("x") + "@correo.cu", ana.MensPass).MensajeroId);
             Assert.Null(datos.ConsultaMensajeroPass(Ambiente.Unico("x") + "@correo.cu").MensajeroErrMessg);
-            Assert.Equal("01", datos.AgregarMensajero(Nuevo(ana.MensajeroNombre)));
+            Assert.Equal("-1", datos.AgregarMensajero(Nuevo(ana.MensajeroNombre)));
             Assert.Equal(anaId, datos.ConsultaMensajeros(ana.Email).Single().MensajeroId);
         }
 
@@ -182,7 +182,10 @@ namespace Pruebas
             Assert.Equal(1, datos.ActualizaMensajeroPositio(new Mensajero { MensajeroId = -1, PostLatitud = 1m }));
             var fantasma = Nuevo(Ambiente.Unico("F"));
             fantasma.MensajeroId = -1;
-            Assert.Equal("-11", datos.ActualizaMensajero(fantasma));
+            Assert.Equal("-1", datos.ActualizaMensajero(fantasma));
+            // Si la base no deja entrar tampoco es un exito.
+            Assert.Equal(-1, Ambiente.SinAcceso(() => datos.ActualizaMensajeroNegocio(1, 1)));
+            Assert.Equal(-1, Ambiente.SinAcceso(() => datos.ActualizaMensajeroPositio(new Mensajero { MensajeroId = 1 })));
         }
 
         [Fact]

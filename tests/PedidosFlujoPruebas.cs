@@ -137,6 +137,7 @@ namespace Pruebas
             Assert.Equal(new[] { 10m, 20m }, concilia.Select(p => p.ImportePedido));
             Assert.All(concilia, p => Assert.Equal((negocio, negNombre, mensNombre, 4m, 1.5m), (p.NegocioId, p.NegocioNombre, p.MensajeroNombre, p.PedidoImporteTransport, p.PedidoDistanciaRecorrida)));
             Assert.Equal(new[] { Dia, Dia.AddDays(1).AddHours(14) }, concilia.Select(p => p.FechaSolicitado));
+            Assert.Null(Ambiente.SinAcceso(() => datos.ConsultaMensajeroConcilia(Dia, Dia.AddDays(1), mens)));
 
             List<Pedidos> reporte = datos.ConsultaPedidosReporteFecha(Dia, Dia.AddDays(1)).Where(p => p.NegocioNombre == negNombre).ToList();
             Assert.Equal(new[] { 10m, 50m, 60m, 20m }, reporte.Select(p => p.ImportePedido));

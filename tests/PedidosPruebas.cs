@@ -171,6 +171,7 @@ namespace Pruebas
             Assert.Equal(new byte[] { 1, 2, 3, 9, 8, 7 }, p.ClienteImage.Concat(p.NegocioLogo).Concat(p.MensajeroImage));
             Pedidos s = datos.ConsultaPedidoEstadoPedido(sinMensajero);
             Assert.Equal((0, "", 1, "Solicitado", (byte[])null), (s.MensajeroId, s.MensajeroNombre, s.PedidoEstadoId, s.PedidoEstadoNombre, s.MensajeroImage));
+            Assert.Null(Ambiente.SinAcceso(() => datos.ConsultaPedidoEstadoPedido(conMensajero)));
 
             Assert.Equal(new[] { (1, "Solicitado"), (2, "Aceptado"), (3, "Entregando"), (4, "Entregado"), (5, "Cancelado") },
                 datos.ConsultaPedidosEstado().Select(e => (e.PedidoEstadoId, e.PedidoEstadoNombre)));

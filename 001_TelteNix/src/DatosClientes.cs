@@ -78,7 +78,7 @@ namespace TelteNix
                         clienteGrd_id = objCmd.Parameters["@CLIENTE_ID"].Value.ToString();
                         if (clnt_mens_err1 != "0")
                         {
-                            clienteGrd_id = clienteGrd_id + clnt_mens_err1;
+                            clienteGrd_id = "-" + clnt_mens_err1;
                             
                         }
                     }
@@ -547,9 +547,9 @@ namespace TelteNix
 
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    entCliente.ClienteRetError = "Error   " + ex.Message;
                 }
                 return entCliente;
             }

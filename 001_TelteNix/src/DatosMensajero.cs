@@ -82,7 +82,7 @@ namespace TelteNix
                 }
                 catch (Exception ex)
                 {
-                    return mensajerosList;
+                    return null;
                 }
             }
         }
@@ -571,7 +571,7 @@ namespace TelteNix
                         cmd.ExecuteNonQuery();
                         err = cmd.Parameters["@ERR"].Value.ToString();
                         mensatotaReturn = cmd.Parameters["@MENSAJERO_ID"].Value.ToString();
-                        if (err != "0") { mensatotaReturn = mensatotaReturn + err; }
+                        if (err != "0") { mensatotaReturn = "-" + err; }
                         
                     }
                 }
@@ -627,7 +627,7 @@ namespace TelteNix
                         cmd.ExecuteNonQuery();
                         err = cmd.Parameters["@ERR_EX"].Value.ToString();
                         mensatotaReturn = cmd.Parameters["@MENSAJERO_ID"].Value.ToString();
-                        if (err != "0") { mensatotaReturn = mensatotaReturn + err; }
+                        if (err != "0") { mensatotaReturn = "-" + err; }
                         
                     }
                 }
@@ -730,10 +730,12 @@ namespace TelteNix
                 catch (SqlException ex)
                 {
                     mensatotaReturn = ex.Message;
+                    err = -1;
                 }
                 catch (Exception ex)
                 {
                     mensatotaReturn = ex.Message;
+                    err = -1;
                 }
                 return err;
             }
@@ -799,10 +801,12 @@ namespace TelteNix
                 catch (SqlException ex)
                 {
                     mensatotaReturn = ex.Message;
+                    err = -1;
                 }
                 catch (Exception ex)
                 {
                     mensatotaReturn = ex.Message;
+                    err = -1;
                 }
                 return err;
             }

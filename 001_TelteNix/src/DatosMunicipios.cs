@@ -59,7 +59,7 @@ namespace TelteNix
                 }
                 catch
                 {
-                    return mun;
+                    return null;
                 }
             }
         }
@@ -86,8 +86,7 @@ namespace TelteNix
                         dataSet.Read();
 
                         // There is no HasRows check here. With no row, indexing the reader throws,
-                        // and the catch returns a Municipio with defaults, so callers cannot tell
-                        // "not found" from a database error.
+                        // and the catch returns null, as it does for a database error.
                         mun.MunicipioId = (int)dataSet["MUNICIPIO_ID"];
                         mun.MunicipioNombre = dataSet["MUNICIPIO_NOMBRE"].ToString();
 
@@ -97,7 +96,7 @@ namespace TelteNix
                 }
                 catch
                 {
-                    return mun;
+                    return null;
                 }
             }
         }

@@ -109,7 +109,7 @@ namespace TelteNix
                 }
                 catch (Exception)
                 {
-                    return lEntNegocios;
+                    return null;
                 }
             }
         }
@@ -178,7 +178,7 @@ namespace TelteNix
                 }
                 catch
                 {
-                    return lEntNegocios;
+                    return null;
                 }
             }
         }
@@ -1304,10 +1304,12 @@ namespace TelteNix
                 catch (SqlException ex)
                 {
                     error = ex.Message;
+                    negCodVer = -1;
                 }
                 catch (Exception ex)
                 {
                     error = ex.Message;
+                    negCodVer = -1;
                 }
                 return negCodVer;
             }

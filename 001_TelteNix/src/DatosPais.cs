@@ -52,10 +52,9 @@ namespace TelteNix
                 catch (System.Exception)
                 {
 
-                    // Any failure, including a bad cast in the middle of the loop, returns the
-                    // countries read before it, so a partial list looks the same as a complete
-                    // one.
-                    return listaPaises;
+                    // Any failure, including a bad cast in the middle of the loop, returns null,
+                    // so a failure is told apart from a complete list.
+                    return null;
                 }
             }//Cierra conn
         }
@@ -99,9 +98,8 @@ namespace TelteNix
                 catch (System.Exception)
                 {
 
-                    // On failure the caller gets the object as filled so far, possibly with only
-                    // some fields set.
-                    return Pais;
+                    // On failure the caller gets null, not an object filled only in part.
+                    return null;
                 }
             }//Cierra conn
         }

@@ -377,9 +377,7 @@ namespace TelteNix
 
                         }
                         iRead.Close();
-                        // Output parameters are filled only once the reader is closed. This call
-                        // runs the procedure a second time, and @ERR is read from that second run.
-                        cmd.ExecuteNonQuery();
+                        // Output parameters are filled only once the reader is closed.
                         resultado = cmd.Parameters["@ERR"].Value.ToString();
                     }
                 }
@@ -431,8 +429,7 @@ namespace TelteNix
                         if(iRead.HasRows)
                         {
                             // The result columns are cast directly, so a NULL in any of them
-                            // throws. The empty catch then returns the entity with the fields
-                            // assigned so far.
+                            // throws. The catch then returns null.
                             oEntidad.PedidoId = (int)iRead["PEDIDOS_ID"];
                             oEntidad.NegocioPosLat = (decimal)iRead["DIR_LAT"];
                             oEntidad.NegocioPosLong = (decimal)iRead["DIR_LONG"];
@@ -444,11 +441,11 @@ namespace TelteNix
                 }
                 catch (Exception ex)
                 {
-                    
+                    oEntidad = null;
                 }
 
-                // When there are no rows or the call fails, a fresh Pedidos comes back with
-                // default values. The caller cannot tell these cases apart from a real match.
+                // When there are no rows, a fresh Pedidos comes back with default values; when
+                // the call fails, null.
                 return oEntidad;
             }
         }
@@ -488,8 +485,8 @@ namespace TelteNix
                             if (iRead["MENSAJERO_FOTO"].ToString() != "") {
                                 oEntidad.MensajeroImage = (byte[])iRead["MENSAJERO_FOTO"];
                             }
-                            // MENSAJERO_ID is cast to int without a NULL check, so an order
-                            // without a courier fails here and the entity returns partly filled.
+                            // MENSAJERO_ID is cast to int without a NULL check, so a NULL here
+                            // fails and the catch returns null.
                             oEntidad.MensajeroId = (int)iRead["MENSAJERO_ID"];
                             oEntidad.MensajeroNombre = iRead["MENSAJERO_NOMBRE"].ToString();
                             ((Negocios)oEntidad).NegocioNombre = iRead["NEG_NOMBRE"].ToString();
@@ -505,11 +502,10 @@ namespace TelteNix
 
                     }
                 } catch (Exception ex) {
-
+                    oEntidad = null;
                 }
 
-                // Failures are swallowed, so a default entity is indistinguishable from a missing
-                // order.
+                // A missing order gives a default entity, and a failure gives null.
                 return oEntidad;
             }
         }
@@ -554,10 +550,10 @@ namespace TelteNix
                 }
                 catch (Exception ex)
                 {
-
+                    estado = -1;
                 }
 
-                // A return of 0 covers no row, a real state of 0, and an error alike.
+                // A return of 0 covers no row and a real state of 0; an error gives -1.
                 return estado;
             }
         }
@@ -678,11 +674,9 @@ namespace TelteNix
                             SqlCon = resultado;
                         }
                     }
-                    catch
+                    catch (Exception ex)
                     {
-                        // resultado holds the @ERR text if it was already read, otherwise an empty
-                        // string.
-                        SqlCon = resultado;
+                        SqlCon = ex.Message;
                     }
 
                     return SqlCon;
@@ -1239,9 +1233,8 @@ namespace TelteNix
                 }
                 catch (Exception ex)
                 {
-                    // On failure this returns the rows mapped before the exception, not null. A
-                    // partial list cannot be told apart from a complete one.
-                    return lstPedidos;
+                    // On failure this returns null, not the rows mapped before the exception.
+                    return null;
                 }
 
                 return lstPedidos;
@@ -1302,9 +1295,8 @@ namespace TelteNix
                 }
                 catch (Exception ex)
                 {
-                    // On failure the caller gets whatever rows were already added, possibly none.
-                    // An empty list can therefore mean either no orders or an error.
-                    return lstPedidos;
+                    // On failure the caller gets null, so an empty list means no orders.
+                    return null;
                 }
             }
         }
@@ -1362,9 +1354,9 @@ namespace TelteNix
                 }
                 catch (Exception ex)
                 {
-                    // As in the other date report, a failure returns the partial list rather than
-                    // null.
-                    return lstPedidos;
+                    // As in the other date report, a failure returns null rather than the partial
+                    // list.
+                    return null;
                 }
             }
         }

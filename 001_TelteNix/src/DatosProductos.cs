@@ -410,10 +410,12 @@ namespace TelteNix
                 catch (SqlException ex)
                 {
                     mensajeError = ex.Message;
+                    resulTransaccion = mensajeError;
                 }
                 catch (Exception ex)
                 {
                     mensajeError = ex.Message;
+                    resulTransaccion = mensajeError;
                 }
 
                 return resulTransaccion;
@@ -597,6 +599,7 @@ namespace TelteNix
 
                         conn.Open();
                         cmd.ExecuteNonQuery();
+                        resulTransaccion = cmd.Parameters["@ERR"].Value.ToString();
 
                     }
                 }
