@@ -1,4 +1,4 @@
--- Negocios (tiendas): registro, acceso, consultas, regiones y categorias (J11-J15).
+-- Negocios (tiendas): registro, acceso, consultas, regiones y categorias.
 -- La direccion de un negocio va en DIRECCION (DIR_NEG_ID), una por negocio.
 
 -- Estados de un negocio: abierto o cerrado (sp_upd_ABRE_CIERRA_NEGOCIO los cambia por horario;

@@ -1,4 +1,4 @@
--- Negocios (J16-J18): imagenes y banner, rating, importe asociado a la venta, estado, y horarios
+-- Negocios: imagenes y banner, rating, importe asociado a la venta, estado, y horarios
 -- de abrir y cerrar. Las tablas NEGOCIOS y NEGOCIO_ESTADO (1 Abierto, 2 Cerrado) son de 02_negocios.sql.
 
 -- Imagenes de un negocio (varias cada uno); el banner las muestra.

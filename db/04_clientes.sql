@@ -1,5 +1,5 @@
 -- Clientes: registro (e intentos de registro), acceso y verificacion, consultas, perfil,
--- direcciones y filtro de region (J19-J24). Las direcciones de un cliente (varias) van en
+-- direcciones y filtro de region. Las direcciones de un cliente (varias) van en
 -- DIRECCION (DIR_CLNT_ID); CLIENTES.DIRECCION_ID es la principal, la del registro.
 
 CREATE TABLE CLIENTES

@@ -1,5 +1,5 @@
 -- Mensajeros: registro y cambios, login y codigo de verificacion, consultas, posicion, estado,
--- negocio y rating (J25-J30 de shared/JOBS.md). La direccion del mensajero va en DIRECCION
+-- negocio y rating. La direccion del mensajero va en DIRECCION
 -- (DIR_MENSJ_ID); el negocio para el que trabaja es NEGOCIOS.NEGOCIO_ID (0: ninguno).
 
 CREATE TABLE MENSAJERO_ESTADO

@@ -1,5 +1,5 @@
 -- Productos de los negocios: categorias de cada negocio, alta, cambios, estado, borrado, edicion
--- en bloque por XML y consultas (J31-J34). Los productos mas vendidos leen los pedidos (08).
+-- en bloque por XML y consultas. Los productos mas vendidos leen los pedidos (08).
 
 -- Estados de un producto; ConsultaProductosMenu lista por omision los de estado 1.
 CREATE TABLE PRODUCTO_ESTADO

@@ -1,6 +1,6 @@
--- Pedidos (J35-J37): ordenes de pago, pedidos con sus lineas de detalle, estados de pedido,
+-- Pedidos: ordenes de pago, pedidos con sus lineas de detalle, estados de pedido,
 -- y las funciones de los procedimientos que los agregan y los consultan.
--- Las tablas de aqui las leen tambien las funciones de 08_pedidos_flujo.sql (J38-J41).
+-- Las tablas de aqui las leen tambien las funciones de 08_pedidos_flujo.sql.
 
 -- Estados de un pedido. DatosMensajero.ConsultaMensajeroNegocio toma el 3 como 'entregando'.
 CREATE TABLE PEDIDO_ESTADO

@@ -1,5 +1,5 @@
 -- Flujo del pedido con el mensajero, reportes de pedidos, ventas y conciliacion de negocios y
--- productos mas vendidos (J38-J41). Lee las tablas de 02 (NEGOCIOS), 04 (CLIENTES), 05 (MENSAJERO,
+-- productos mas vendidos. Lee las tablas de 02 (NEGOCIOS), 04 (CLIENTES), 05 (MENSAJERO,
 -- V_MENSAJERO), 06 (PRODUCTOS) y 07 (PEDIDOS, PEDIDOS_DETALLES, PEDIDO_ESTADO: 1 Solicitado,
 -- 2 Aceptado, 3 Entregando, 4 Entregado, 5 Cancelado). La direccion de un negocio es la de DIRECCION
 -- con DIR_NEG_ID; su pais y provincia son la region de sus pedidos y productos.

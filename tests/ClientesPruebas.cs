@@ -7,7 +7,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// J19-J24: clientes (registro, acceso, consultas, perfil, direcciones, filtro de region).
+    /// Clientes (registro, acceso, consultas, perfil, direcciones, filtro de region).
     /// </summary>
     public class ClientesPruebas
     {

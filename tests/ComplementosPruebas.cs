@@ -8,7 +8,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// J1-J4: lo que la biblioteca hace sin base de datos.
+    /// Lo que la biblioteca hace sin base de datos.
     /// </summary>
     public class ComplementosPruebas
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// J5-J10: lugares, version de la app y mensajes, por el sustituto de SQL Server.
+    /// Lugares, version de la app y mensajes, por el sustituto de SQL Server.
     /// </summary>
     public class LugaresPruebas
     {

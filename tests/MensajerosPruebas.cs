@@ -6,7 +6,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// J25-J30: mensajeros (registro, login, consultas, posicion, estado, negocio, rating y
+    /// Mensajeros (registro, login, consultas, posicion, estado, negocio, rating y
     /// tipos de vehiculo), por el sustituto de SQL Server.
     /// </summary>
     public class MensajerosPruebas

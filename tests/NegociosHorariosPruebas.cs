@@ -7,7 +7,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// J16-J18: imagenes y banner, rating, importe y estado, y horarios de los negocios, por el
+    /// Imagenes y banner, rating, importe y estado, y horarios de los negocios, por el
     /// sustituto de SQL Server. Cada negocio va en un pais y una provincia nuevos.
     /// </summary>
     public class NegociosHorariosPruebas

@@ -6,7 +6,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// J11-J15: negocios (registro, acceso, consultas, regiones, categorias), por el sustituto de SQL Server.
+    /// Negocios (registro, acceso, consultas, regiones, categorias), por el sustituto de SQL Server.
     /// </summary>
     public class NegociosPruebas
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// Flujo del pedido con el mensajero, reportes, ventas y conciliacion, mas vendidos (J38-J41).
+    /// Flujo del pedido con el mensajero, reportes, ventas y conciliacion, mas vendidos.
     /// Cada prueba pone sus negocios en una provincia propia y sus pedidos en fechas de 2033 o de hoy.
     /// </summary>
     public class PedidosFlujoPruebas

@@ -8,7 +8,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// Ordenes de pago, alta de pedidos con sus lineas y consultas de pedidos (J35-J37).
+    /// Ordenes de pago, alta de pedidos con sus lineas y consultas de pedidos.
     /// </summary>
     public class PedidosPruebas
     {

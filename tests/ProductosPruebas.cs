@@ -7,7 +7,7 @@ using Xunit;
 namespace Pruebas
 {
     /// <summary>
-    /// J31-J34: categorias de productos, alta/cambio/estado/borrado, edicion en bloque por XML y
+    /// Categorias de productos, alta/cambio/estado/borrado, edicion en bloque por XML y
     /// consultas de productos, por el sustituto de SQL Server.
     /// </summary>
     public class ProductosPruebas
