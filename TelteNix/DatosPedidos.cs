@@ -89,9 +89,9 @@ namespace TelteNix
                         // whatever the entity holds.
                         cmd.Parameters.Add("@FECHA_ENTREGA_PREVISTA", SqlDbType.DateTime).Value = System.Data.SqlTypes.SqlDateTime.Null;
                         cmd.Parameters.Add("@MUN_ENTREGA_ID", SqlDbType.Int).Value = entPedido.MunEntregaId;
-                        // The cast exposes municipioNombre, a member reached through Negocios
-                        // rather than directly through Pedidos.
-                        cmd.Parameters.Add("@MUN_ENTREGA_NOMBRE", SqlDbType.VarChar).Value = ((Negocios)entPedido).municipioNombre;
+                        // municipioNombre, in lower case, is the member inherited from Negocios,
+                        // not Pedidos.MunicipioNombre.
+                        cmd.Parameters.Add("@MUN_ENTREGA_NOMBRE", SqlDbType.VarChar).Value = entPedido.municipioNombre;
                         cmd.Parameters.Add("@PEDIDO_IMPORTE_TRSPORT", SqlDbType.Decimal).Value = entPedido.PedidoImporteTransp;
                         // This links the order to its payment order, which is normally created
                         // first with AgregaOrden.
@@ -480,7 +480,7 @@ namespace TelteNix
                                 oEntidad.ClienteImage = (byte[])iRead["CLNT_IMAGE"];
                             }
                             if (iRead["NEG_LOGO"].ToString() != "") {
-                                ((Negocios)oEntidad).NegocioLogo = (byte[])iRead["NEG_LOGO"];
+                                oEntidad.NegocioLogo = (byte[])iRead["NEG_LOGO"];
                             }
                             if (iRead["MENSAJERO_FOTO"].ToString() != "") {
                                 oEntidad.MensajeroImage = (byte[])iRead["MENSAJERO_FOTO"];
@@ -489,7 +489,7 @@ namespace TelteNix
                             // fails and the catch returns null.
                             oEntidad.MensajeroId = (int)iRead["MENSAJERO_ID"];
                             oEntidad.MensajeroNombre = iRead["MENSAJERO_NOMBRE"].ToString();
-                            ((Negocios)oEntidad).NegocioNombre = iRead["NEG_NOMBRE"].ToString();
+                            oEntidad.NegocioNombre = iRead["NEG_NOMBRE"].ToString();
                             oEntidad.PedidoEstadoId = (int)iRead["PEDIDO_ESTADO_ID"];
                             oEntidad.PedidoEstadoNombre = iRead["ESTADO_NOMBRE"].ToString();  
                             oEntidad.MensajeroCellNum = iRead["NUM_CELL"].ToString();
@@ -754,13 +754,13 @@ namespace TelteNix
                                     oEntidad.PedidoImporteTransp = (decimal)iRead["PEDIDO_IMPORTE_TRSPORT"];
                                     oEntidad.TipoEntregaId = (int)iRead["TIPO_ENTREGA_ID"];
                                     oEntidad.ClienteNombre = iRead["NOMBRE_CLNT"].ToString();
-                                    ((Negocios)oEntidad).NegocioNombre = iRead["NEG_NOMBRE"].ToString();
+                                    oEntidad.NegocioNombre = iRead["NEG_NOMBRE"].ToString();
                                     oEntidad.PedidoEntregaDirClint = (bool)iRead["ENTRGA_DIR_CLNT"];
-                                    ((Negocios)oEntidad).Rating = (decimal)iRead["NEG_RATING"];
-                                    ((Negocios)oEntidad).RatingMensj = (decimal)iRead["MENSAJERO_RATING"];
+                                    oEntidad.Rating = (decimal)iRead["NEG_RATING"];
+                                    oEntidad.RatingMensj = (decimal)iRead["MENSAJERO_RATING"];
                                     oEntidad.MunicipioNombre = iRead["MUN_ENTREGA_NOMBRE"].ToString();
-                                    ((Negocios)oEntidad).municipioNombre = iRead["MUN_ENTREGA_NOMBRE"].ToString();
-                                    ((Negocios)oEntidad).Telefono = iRead["NEG_TELEFONO"].ToString();
+                                    oEntidad.municipioNombre = iRead["MUN_ENTREGA_NOMBRE"].ToString();
+                                    oEntidad.Telefono = iRead["NEG_TELEFONO"].ToString();
 
                                     if (iRead["CLNT_IMAGE"].ToString() != "")
                                     {
@@ -1001,7 +1001,7 @@ namespace TelteNix
                                 oEntidad.PedidoId = (int)iRead["PEDIDOS_ID"];
                                 oEntidad.PedidoRegion = iRead["REGION_NOMBRE"].ToString();
                                 oEntidad.PedidoImporteExtra = (decimal)iRead["PEDIDO_IMPORTE_EXTRA"];
-                                ((Negocios)oEntidad).NegocioposLat = (decimal)iRead["DIR_LAT"];
+                                oEntidad.NegocioposLat = (decimal)iRead["DIR_LAT"];
                                 oEntidad.NegocioPosLong = (decimal)iRead["DIR_LONG"];
 
                                 lstPedidos.Add(oEntidad);
@@ -1137,7 +1137,7 @@ namespace TelteNix
                         decimal prodDetImporteTotal;                       
                         // The running total starts at zero for each call. An order with no detail
                         // rows returns an empty list, and no total is set anywhere.
-                        prodDetImporteTotal = (decimal)0.0;
+                        prodDetImporteTotal = 0;
                         while (iRead.Read()) {
                             PedidosDetalles oEntidad = new PedidosDetalles();
 
@@ -1147,7 +1147,7 @@ namespace TelteNix
                             // The quantity is decimal, which allows fractional amounts in the line
                             // calculation.
                             oEntidad.ProductoCatidad = (decimal)iRead["PRODUCTO_CANT"];
-                            ((Productos)oEntidad).ProductoNombre = iRead["PRODUCTO_NOMBRE_PEDIDO_DETALLE"].ToString();
+                            oEntidad.ProductoNombre = iRead["PRODUCTO_NOMBRE_PEDIDO_DETALLE"].ToString();
                             oEntidad.ProductoPrecio = (decimal)iRead["PRODUCTO_PRECIO"];
                             // The line amount is price times quantity. For example, price 10 and
                             // quantity 2 give 20.
@@ -1216,13 +1216,13 @@ namespace TelteNix
                         while (iRead.Read())
                         {
                             Pedidos oEntidad = new Pedidos();
-                            ((Negocios)oEntidad).NegocioNombre = iRead["NEG_NOMBRE"].ToString();
+                            oEntidad.NegocioNombre = iRead["NEG_NOMBRE"].ToString();
                             oEntidad.NegocioId = (int)iRead["NEGOCIO_ID"];
-                            ((Negocios)oEntidad).ImportePedido = (decimal)iRead["IMPORTE"];
+                            oEntidad.ImportePedido = (decimal)iRead["IMPORTE"];
                             oEntidad.FechaSolicitado = (DateTime)iRead["FECHA_SOLICITADO"];
-                            ((Negocios)oEntidad).PedidoImporteTransport = (decimal)iRead["PEDIDO_IMPORTE_TRSPORT"];
-                            ((Negocios)oEntidad).PedidoDireccionEntrega = iRead["DIRECC_ENTREGA"].ToString();
-                            ((Negocios)oEntidad).PedidoDistanciaRecorrida = (decimal)iRead["DISTANCIA"];
+                            oEntidad.PedidoImporteTransport = (decimal)iRead["PEDIDO_IMPORTE_TRSPORT"];
+                            oEntidad.PedidoDireccionEntrega = iRead["DIRECC_ENTREGA"].ToString();
+                            oEntidad.PedidoDistanciaRecorrida = (decimal)iRead["DISTANCIA"];
                             oEntidad.MensajeroNombre = iRead["MENSAJERO_NOMBRE"].ToString();
                         
 
@@ -1278,13 +1278,13 @@ namespace TelteNix
                         {
                             Pedidos oEntidad = new Pedidos();
                             oEntidad.FechaSolicitado = (DateTime)iRead["FECHA_SOLICITADO"];
-                            ((Negocios)oEntidad).ImportePedido = (decimal)iRead["IMPORTE"];
-                            ((Negocios)oEntidad).PedidoDistanciaRecorrida = (decimal)iRead["DISTANCIA"];
-                            ((Negocios)oEntidad).PedidoImporteTransport = (decimal)iRead["PEDIDO_IMPORTE_TRSPORT"];
+                            oEntidad.ImportePedido = (decimal)iRead["IMPORTE"];
+                            oEntidad.PedidoDistanciaRecorrida = (decimal)iRead["DISTANCIA"];
+                            oEntidad.PedidoImporteTransport = (decimal)iRead["PEDIDO_IMPORTE_TRSPORT"];
                             oEntidad.ClienteNombre = iRead["NOMBRE_CLNT"].ToString();
-                            ((Negocios)oEntidad).NegocioEstadoActualNombre = iRead["ESTADO_NOMBRE"].ToString();
+                            oEntidad.NegocioEstadoActualNombre = iRead["ESTADO_NOMBRE"].ToString();
                             oEntidad.MensajeroNombre = iRead["MENSAJERO_NOMBRE"].ToString();
-                            ((Negocios)oEntidad).NegocioNombre = iRead["NEG_NOMBRE"].ToString();
+                            oEntidad.NegocioNombre = iRead["NEG_NOMBRE"].ToString();
                             lstPedidos.Add(oEntidad);
                         }
                         iRead.Close();
@@ -1337,13 +1337,13 @@ namespace TelteNix
                         {
                             Pedidos oEntidad = new Pedidos();
                             oEntidad.FechaSolicitado = (DateTime)iRead["FECHA_SOLICITADO"];
-                            ((Negocios)oEntidad).ImportePedido = (decimal)iRead["IMPORTE"];
-                            ((Negocios)oEntidad).PedidoDistanciaRecorrida = (decimal)iRead["DISTANCIA"];
-                            ((Negocios)oEntidad).PedidoImporteTransport = (decimal)iRead["PEDIDO_IMPORTE_TRSPORT"];
+                            oEntidad.ImportePedido = (decimal)iRead["IMPORTE"];
+                            oEntidad.PedidoDistanciaRecorrida = (decimal)iRead["DISTANCIA"];
+                            oEntidad.PedidoImporteTransport = (decimal)iRead["PEDIDO_IMPORTE_TRSPORT"];
                             oEntidad.ClienteNombre = iRead["NOMBRE_CLNT"].ToString();
-                            ((Negocios)oEntidad).NegocioEstadoActualNombre = iRead["ESTADO_NOMBRE"].ToString();
+                            oEntidad.NegocioEstadoActualNombre = iRead["ESTADO_NOMBRE"].ToString();
                             oEntidad.MensajeroNombre = iRead["MENSAJERO_NOMBRE"].ToString();
-                            ((Negocios)oEntidad).NegocioNombre = iRead["NEG_NOMBRE"].ToString();
+                            oEntidad.NegocioNombre = iRead["NEG_NOMBRE"].ToString();
                             lstPedidos.Add(oEntidad);
                         }
                         iRead.Close();
