@@ -45,7 +45,7 @@ namespace TelteNix
                         dbConnection.Open();
                         // Output parameters are only populated after ExecuteNonQuery returns, so
                         // @ERR and @CATEGORIA_ID must be read after this call, never before.
-                        var tmp = cmd.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
                         Err = cmd.Parameters["@ERR"].Value.ToString();
                         id = cmd.Parameters["@CATEGORIA_ID"].Value.ToString();
                     }

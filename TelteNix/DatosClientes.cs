@@ -373,8 +373,7 @@ namespace TelteNix
 
         public String ActualizaCliente(Clientes entCliente)
         {
-            string clien_nom = string.Empty;
-            clien_nom = entCliente.ClienteNombre;
+            string clien_nom = entCliente.ClienteNombre;
             string clnt_mens_err = string.Empty;
 
             Complementos comp = new Complementos();

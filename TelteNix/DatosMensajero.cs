@@ -72,8 +72,7 @@ namespace TelteNix
                         }
                         dataReader.Close();
                     }
-                    List<Mensajero>  mensajerosEntregandoList = new List<Mensajero>();
-                    mensajerosEntregandoList = ConsultaMensajeroNegocio(negocioId, 3);
+                    List<Mensajero> mensajerosEntregandoList = ConsultaMensajeroNegocio(negocioId, 3);
                     for (int i = 0; i <= mensajerosEntregandoList.Count-1; i++)
                     {
                         mensajerosList.Add(mensajerosEntregandoList[i]);

@@ -644,7 +644,6 @@ namespace TelteNix
                         while (drResult.Read())
                         {
                             Negocios entNegocio = new Negocios();
-                            entNegocio = new Negocios();
                             entNegocio.NegocioNombre = drResult["NEG_NOMBRE"].ToString();
                             entNegocio.Rating = (decimal)drResult["NEG_RATING"];
                             entNegocio.Telefono = drResult["NEG_TELEFONO"].ToString();
@@ -801,7 +800,6 @@ namespace TelteNix
                         {
                             Negocios entNegocio = new Negocios();
 
-                            entNegocio = new Negocios();
                             entNegocio.NegocioNombre = drResult["NEG_NOMBRE"].ToString();
                             entNegocio.NegocioPosLong = (decimal)drResult["NEG_POSITION_LONG"];
                             entNegocio.NegocioposLat = (decimal)drResult["NEG_POSITION_LAT"];
@@ -847,14 +845,13 @@ namespace TelteNix
             List<Negocios> lEntNegocios = new List<Negocios>();
 
             Complementos _DatosComplementos = new Complementos();
-            string _connString = _DatosComplementos.ConnString();
 
             int idbuscar = 0;
             int idbuscar_nuevo = 0;
             int id_control = 0;
 
 
-            using (SqlConnection conn = new SqlConnection(_connString))
+            using (SqlConnection conn = new SqlConnection(_DatosComplementos.ConnString()))
             {
                 try
                 {

@@ -49,8 +49,6 @@ namespace TelteNix
         public string AgregaPedido(Pedidos entPedido, List<PedidosDetalles> entPedidosDetalle)
         {
 
-            string SqlCon;
-            SqlCon = string.Empty;
             string PedidoId = string.Empty;
             
             Complementos objC = new Complementos();
@@ -136,9 +134,6 @@ namespace TelteNix
         public string ActualizaPedidoPedido(int pedidoId, List<PedidosDetalles> entPedidosDetalle)
         {
             string resultado = string.Empty;
-            string SqlCon;
-            SqlCon = string.Empty;
-            string PedidoId = string.Empty;
 
             Complementos objC = new Complementos();
             string pedidosDetallesXml = objC.GeneraXmlPedidoDetalle(entPedidosDetalle);
@@ -190,10 +185,8 @@ namespace TelteNix
         public string AgregaOrden(Ordenes entOrden)
         {
             string resultado = string.Empty;
-            string SqlCon;
             string ordenId = string.Empty;
             Complementos objC = new Complementos();
-            SqlCon = string.Empty;
 
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
@@ -240,8 +233,6 @@ namespace TelteNix
         {
             string resultado = string.Empty;
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
 
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
@@ -288,8 +279,6 @@ namespace TelteNix
         {
             string resultado = string.Empty;
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
 
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
@@ -336,8 +325,6 @@ namespace TelteNix
             string resultado = string.Empty;
             string[] posPedido = new string[3];
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
                 try
@@ -407,8 +394,6 @@ namespace TelteNix
             Pedidos oEntidad = new Pedidos();
 
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
                 try
@@ -460,8 +445,6 @@ namespace TelteNix
             Pedidos oEntidad = new Pedidos();
 
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString())) {
                 try {
                     using (SqlCommand cmd = new SqlCommand()) {
@@ -522,8 +505,6 @@ namespace TelteNix
             int estado = 0;
 
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
                 try
@@ -569,8 +550,6 @@ namespace TelteNix
             string resultado = string.Empty;
 
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
                 try
@@ -612,8 +591,6 @@ namespace TelteNix
             string resultado = string.Empty;
 
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
             {
                 try
@@ -652,7 +629,6 @@ namespace TelteNix
         public string ActualizaPedidoImporteExtra(int pedidoId, decimal pctAsociadoVent, decimal pedidoImporteExtr, int mensajeroId = 0)
         {
             string resultado = string.Empty;
-            string SqlCon = "0";
             Complementos objC = new Complementos();
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
                 {
@@ -671,15 +647,14 @@ namespace TelteNix
                             cn.Open();
                             cmd.ExecuteNonQuery();
                             resultado = cmd.Parameters["@ERR"].Value.ToString();
-                            SqlCon = resultado;
                         }
                     }
                     catch (Exception ex)
                     {
-                        SqlCon = ex.Message;
+                        resultado = ex.Message;
                     }
 
-                    return SqlCon;
+                    return resultado;
                 }
             }
 
@@ -696,8 +671,6 @@ namespace TelteNix
             List<Pedidos> lstPedidos = new List<Pedidos>();
 
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
                 {
                     try
@@ -776,10 +749,8 @@ namespace TelteNix
                                     // The business coordinates go through text and decimal.Parse
                                     // under the current culture, unlike the other decimal columns,
                                     // which are cast directly.
-                                    string negocioPosLat = iRead["DIR_LAT"].ToString();
-                                    oEntidad.NegocioPosLat = decimal.Parse(negocioPosLat);
-                                    string negocioPosLong = iRead["DIR_LONG"].ToString();
-                                    oEntidad.NegocioPosLong = decimal.Parse(negocioPosLong);
+                                    oEntidad.NegocioPosLat = decimal.Parse(iRead["DIR_LAT"].ToString());
+                                    oEntidad.NegocioPosLong = decimal.Parse(iRead["DIR_LONG"].ToString());
                                     oEntidad.MensajeroPosLat = (decimal)iRead["MENSA_POS_LAT"];
                                     oEntidad.MensajeroPosLong = (decimal)iRead["MENSA_POS_LONG"];
                                     // The expected delivery date is optional. A NULL leaves the
@@ -821,8 +792,6 @@ namespace TelteNix
             List<Ordenes> lstOrdenes = new List<Ordenes>();
 
             Complementos objC = new Complementos();
-            string SqlCon;
-            SqlCon = string.Empty;
             using (SqlConnection cn = new SqlConnection(objC.ConnString()))
                 {
                     try

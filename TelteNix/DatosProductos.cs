@@ -613,7 +613,7 @@ namespace TelteNix
                     resulTransaccion = ex.Message;
                 }
 
-                return resulTransaccion.ToString();
+                return resulTransaccion;
             }
 
 
