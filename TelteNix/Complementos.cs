@@ -86,7 +86,7 @@ namespace TelteNix
                     ProductId[Igr] = productos[Igr].ProductoId.ToString();
 
                 }
-                resp = GeneraXmlStrigProductos(xmlTabla, Id, items, ProductoDesc, ProductoNombre, ProdEstado, Pvp1, Pvp2, Pvp3, Pvp4, Pvp5, ProductId);
+                resp = GeneraXmlStringProductos(xmlTabla, Id, items, ProductoDesc, ProductoNombre, ProdEstado, Pvp1, Pvp2, Pvp3, Pvp4, Pvp5, ProductId);
             }
             catch (Exception)
             {
@@ -122,7 +122,7 @@ namespace TelteNix
                 }
                 // Only ID, state, name and PVP1 are written for edits, with no image or other
                 // prices.
-                resp = GeneraXmlStrigProductosEdit(xmlTabla, Id, ProductoNombre, ProdEstado, Pvp1, ProductId);
+                resp = GeneraXmlStringProductosEdit(xmlTabla, Id, ProductoNombre, ProdEstado, Pvp1, ProductId);
             }
             catch (Exception)
             {
@@ -136,7 +136,7 @@ namespace TelteNix
         /// Produces one &lt;id&gt; element per product, holding the four fields in a fixed order
         /// inside the prodts root.
         /// </summary>
-        private string GeneraXmlStrigProductosEdit(string prodts, string id, string[] productoNombre, string[] prodEstado, string[] pvp1, string[] ProductId)
+        private string GeneraXmlStringProductosEdit(string prodts, string id, string[] productoNombre, string[] prodEstado, string[] pvp1, string[] ProductId)
         {
             StringBuilder xmlStr = new StringBuilder();
             xmlStr.AppendFormat("<{0}>", prodts);
@@ -158,7 +158,7 @@ namespace TelteNix
         }
 
 
-        private string GeneraXmlStrigProductos(string prodts, string id, List<byte[]> prodImagen, string[] productoDesc, string[] productoNombre, string[] prodEstado, string[] pvp1, string[] pvp2, string[] pvp3, string[] pvp4, string[] pvp5, string[] ProductId)
+        private string GeneraXmlStringProductos(string prodts, string id, List<byte[]> prodImagen, string[] productoDesc, string[] productoNombre, string[] prodEstado, string[] pvp1, string[] pvp2, string[] pvp3, string[] pvp4, string[] pvp5, string[] ProductId)
         {
             StringBuilder xmlStr = new StringBuilder();
             xmlStr.AppendFormat("<{0}>", prodts);
@@ -225,7 +225,7 @@ namespace TelteNix
                     ProductoId[Igr] = pedidoDetalle[Igr].ProductoId.ToString();
                     ProductoNombrePedDet[Igr] = pedidoDetalle[Igr].ProductoNombrePedDet.ToString();
                 }
-                resp = GeneraXmlStrigPedidoDetalle(xmlTabla, Id, ProductoCatidad, ProductoPrecio, ProductoId, ProductoNombrePedDet);
+                resp = GeneraXmlStringPedidoDetalle(xmlTabla, Id, ProductoCatidad, ProductoPrecio, ProductoId, ProductoNombrePedDet);
             }
             catch (Exception)
             {
@@ -241,7 +241,7 @@ namespace TelteNix
         /// Produces one &lt;id&gt; element per order line, with quantity, price, product ID and
         /// name, all escaped.
         /// </summary>
-        private string GeneraXmlStrigPedidoDetalle(string xmlTabla, string Id, string[] ProductoCatidad, string[] ProductoPrecio, string[] ProductoId, string[] ProductoNombrePedDet)
+        private string GeneraXmlStringPedidoDetalle(string xmlTabla, string Id, string[] ProductoCatidad, string[] ProductoPrecio, string[] ProductoId, string[] ProductoNombrePedDet)
         {
             StringBuilder xmlStr = new StringBuilder();
             xmlStr.AppendFormat("<{0}>", xmlTabla);

@@ -25,7 +25,7 @@ namespace TelteNix
         private const string consultaClntlogin = "sp_con_CLIENTES_LOGIN";
         private const string actualizaClntCodVer = "sp_udp_CLIENTE_COD_VER";
         private const string agregarClientegistroIntentos = "sp_add_INTENTOS_REGISTRO";
-        private const string actualizaClientteVerificado = "sp_UPD_CLIENTES_VERIFICADO";
+        private const string actualizaClienteVerificado = "sp_UPD_CLIENTES_VERIFICADO";
         
 
         public DatosClientes()
@@ -452,7 +452,7 @@ namespace TelteNix
                     using (SqlCommand objCmd = new SqlCommand())
                     {
                         objCmd.Connection = conn;
-                        objCmd.CommandText = actualizaClientteVerificado;
+                        objCmd.CommandText = actualizaClienteVerificado;
                         objCmd.CommandType = CommandType.StoredProcedure;                        
                         objCmd.Parameters.Add("@CLIENTE_ID", SqlDbType.Int).Value = clienteId;
                         objCmd.Parameters.Add("@CLNT_VERIFICADO", SqlDbType.Bit).Value = esVerificado;

@@ -12,7 +12,7 @@ namespace TelteNix
         public DatosDireccion()
         {
             // The Prelogin instance is never stored; only its constructor runs.
-            Prelogin login = new Prelogin("", "", "", "");
+            Prelogin prelogin = new Prelogin("", "", "", "");
         }      
 
 

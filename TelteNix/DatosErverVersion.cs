@@ -11,7 +11,7 @@ namespace TelteNix
 
         public DatosErverVersion()
         {
-            Prelogin login = new Prelogin("", "", "", "");
+            Prelogin prelogin = new Prelogin("", "", "", "");
         }
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace TelteNix
         /// </summary>
         public  EntidadesEverDatosApp ConsultaVersionProducto(int everTipoId, string everVersion = "")
         {
-            EntidadesEverDatosApp entidadLogin = new EntidadesEverDatosApp();
+            EntidadesEverDatosApp entidadVersion = new EntidadesEverDatosApp();
             Complementos cs = new Complementos();
             using (SqlConnection conn = new SqlConnection(cs.ConnString()))
             {
@@ -50,12 +50,12 @@ namespace TelteNix
                             dtr.Read();
                             // Direct casts throw if EVER_FECHA or EVER_TIPO is DBNull, and the
                             // catch then puts that message in ErrorMessage.
-                            entidadLogin.EverFechaRel = (DateTime)dtr["EVER_FECHA"];
-                            entidadLogin.EverNombreApp = dtr["EVER_NOMBRE"].ToString();
-                            entidadLogin.EverTipo = (int)dtr["EVER_TIPO"];
-                            entidadLogin.EverUrlUpApp = dtr["EVER_URL"].ToString();
-                            entidadLogin.EverVersion = dtr["EVER_VERSION"].ToString();
-                            entidadLogin.ErrorMessage   = "0";
+                            entidadVersion.EverFechaRel = (DateTime)dtr["EVER_FECHA"];
+                            entidadVersion.EverNombreApp = dtr["EVER_NOMBRE"].ToString();
+                            entidadVersion.EverTipo = (int)dtr["EVER_TIPO"];
+                            entidadVersion.EverUrlUpApp = dtr["EVER_URL"].ToString();
+                            entidadVersion.EverVersion = dtr["EVER_VERSION"].ToString();
+                            entidadVersion.ErrorMessage   = "0";
                         }
                         // Close is skipped when a read throws; disposing the connection then
                         // releases the reader.
@@ -64,10 +64,10 @@ namespace TelteNix
                 }
                 catch (Exception ex)
                 {
-                    entidadLogin.ErrorMessage = ex.Message;
+                    entidadVersion.ErrorMessage = ex.Message;
                 }
             }
-            return entidadLogin;
+            return entidadVersion;
         }
 
 

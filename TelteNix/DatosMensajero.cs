@@ -530,7 +530,7 @@ namespace TelteNix
         public string AgregarMensajero(Mensajero entMens)
         {
             string err = string.Empty;
-            string mensatotaReturn = string.Empty;
+            string resultado = string.Empty;
             Complementos compl = new Complementos();
             using (SqlConnection conexion = new SqlConnection(compl.ConnString()))
             {
@@ -569,26 +569,26 @@ namespace TelteNix
                         conexion.Open();
                         cmd.ExecuteNonQuery();
                         err = cmd.Parameters["@ERR"].Value.ToString();
-                        mensatotaReturn = cmd.Parameters["@MENSAJERO_ID"].Value.ToString();
-                        if (err != "0") { mensatotaReturn = "-" + err; }
+                        resultado = cmd.Parameters["@MENSAJERO_ID"].Value.ToString();
+                        if (err != "0") { resultado = "-" + err; }
                         
                     }
                 }
                 catch (SqlException ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                 }
                 catch (Exception ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                 }
-                return mensatotaReturn;
+                return resultado;
             }
         }
         public string ActualizaMensajero(Mensajero entMens)
         {
             string err = string.Empty;
-            string mensatotaReturn = string.Empty;
+            string resultado = string.Empty;
             Complementos compl = new Complementos();
             using (SqlConnection conexion = new SqlConnection(compl.ConnString()))
             {
@@ -625,25 +625,25 @@ namespace TelteNix
                         conexion.Open();
                         cmd.ExecuteNonQuery();
                         err = cmd.Parameters["@ERR_EX"].Value.ToString();
-                        mensatotaReturn = cmd.Parameters["@MENSAJERO_ID"].Value.ToString();
-                        if (err != "0") { mensatotaReturn = "-" + err; }
+                        resultado = cmd.Parameters["@MENSAJERO_ID"].Value.ToString();
+                        if (err != "0") { resultado = "-" + err; }
                         
                     }
                 }
                 catch (SqlException ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                 }
                 catch (Exception ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                 }
-                return mensatotaReturn;
+                return resultado;
             }
         }
         public string ActulizaMensajeroCodVerif(int menId, int codVer)
         {
-            string mensatotaReturn = string.Empty;
+            string resultado = string.Empty;
             string err = string.Empty;
             Complementos compl = new Complementos();
             using (SqlConnection conexion = new SqlConnection(compl.ConnString()))
@@ -674,7 +674,7 @@ namespace TelteNix
         }
         public string ActulizaMensajeroRating(int menId, decimal rating)
         {
-            string mensatotaReturn = string.Empty;
+            string resultado = string.Empty;
             string err = string.Empty;
             Complementos compl = new Complementos();
             using (SqlConnection conexion = new SqlConnection(compl.ConnString()))
@@ -706,7 +706,7 @@ namespace TelteNix
         }
         public int ActualizaMensajeroNegocio(int mensaId, int mensaNegId)
         {
-            string mensatotaReturn = string.Empty;
+            string resultado = string.Empty;
             int err = 0;
             Complementos compl = new Complementos();
             using (SqlConnection conexion = new SqlConnection(compl.ConnString()))
@@ -728,12 +728,12 @@ namespace TelteNix
                 }
                 catch (SqlException ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                     err = -1;
                 }
                 catch (Exception ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                     err = -1;
                 }
                 return err;
@@ -774,7 +774,7 @@ namespace TelteNix
         }
         public int ActualizaMensajeroPositio(Mensajero entMens)
         {
-            string mensatotaReturn = string.Empty;
+            string resultado = string.Empty;
             int err = 0;
             Complementos compl = new Complementos();
             using (SqlConnection conexion = new SqlConnection(compl.ConnString()))
@@ -799,12 +799,12 @@ namespace TelteNix
                 }
                 catch (SqlException ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                     err = -1;
                 }
                 catch (Exception ex)
                 {
-                    mensatotaReturn = ex.Message;
+                    resultado = ex.Message;
                     err = -1;
                 }
                 return err;

@@ -34,7 +34,7 @@ namespace TelteNix
         const string abreCierraNegocio = "sp_upd_ABRE_CIERRA_NEGOCIO";
         const string agregaHorarioAbreCierraNegocio = "sp_add_ABRIR_CERRAR_NEGOCIOS";
         const string consultaNegociosProvinciasSinLogo = "sp_con_NEGOCIOS_PROVINCIAS";
-        const string consultaVetasDiariaMensual = "sp_con_PEDIDOS_VENTAS_DIARIOS_MENSUALES";
+        const string consultaVentasDiariaMensual = "sp_con_PEDIDOS_VENTAS_DIARIOS_MENSUALES";
 
         public DatosNegocios()
         {
@@ -458,7 +458,7 @@ namespace TelteNix
 
         public Mensajes ConsultaMensaje(int userId, int everTipo)
         {
-            Mensajes entNegocio = null;
+            Mensajes entMensaje = null;
 
             Complementos _DatosComplementos = new Complementos();
 
@@ -482,25 +482,25 @@ namespace TelteNix
 
                         if (drResult.HasRows)
                         {
-                            entNegocio = new Mensajes();
-                            entNegocio.MensajeId = (int)drResult["MENSAJE_ID"];
-                            entNegocio.MensajeTexto= drResult["MENSAJE_TEXT"].ToString();
-                            entNegocio.MensajeEverTip = (int)drResult["EVER_TIPO"];
-                            entNegocio.MensajeUsserId = (int)drResult["USR_NEG_CLN_MNS_ID"];
-                            entNegocio.MensajeVisto = (bool)drResult["MENSAJE_VISIBLE"];
+                            entMensaje = new Mensajes();
+                            entMensaje.MensajeId = (int)drResult["MENSAJE_ID"];
+                            entMensaje.MensajeTexto= drResult["MENSAJE_TEXT"].ToString();
+                            entMensaje.MensajeEverTip = (int)drResult["EVER_TIPO"];
+                            entMensaje.MensajeUsserId = (int)drResult["USR_NEG_CLN_MNS_ID"];
+                            entMensaje.MensajeVisto = (bool)drResult["MENSAJE_VISIBLE"];
                             if (drResult["MENSAJE_IMAGEN"].ToString() != "") {
-                                entNegocio.MensajeImagen = (byte[])drResult["MENSAJE_IMAGEN"];
+                                entMensaje.MensajeImagen = (byte[])drResult["MENSAJE_IMAGEN"];
                             }
                         }
 
                         drResult.Close();
                     }
-                    return entNegocio;
+                    return entMensaje;
                 }
                 catch
                 {
-                    entNegocio = null;
-                    return entNegocio;
+                    entMensaje = null;
+                    return entMensaje;
                 }
             }
         }
@@ -846,9 +846,9 @@ namespace TelteNix
 
             Complementos _DatosComplementos = new Complementos();
 
-            int idbuscar = 0;
-            int idbuscar_nuevo = 0;
-            int id_control = 0;
+            int cantImagenes = 0;
+            int negocioIdLeido = 0;
+            int negocioIdControl = 0;
 
 
             using (SqlConnection conn = new SqlConnection(_DatosComplementos.ConnString()))
@@ -882,30 +882,30 @@ namespace TelteNix
                                 entNegGeneral.NegocioImagen = (byte[])drResult["IMAGEN"];
                             }
 
-                            idbuscar_nuevo = entNegGeneral.NegocioId;
-                            if (id_control == 0 || id_control == idbuscar_nuevo)
+                            negocioIdLeido = entNegGeneral.NegocioId;
+                            if (negocioIdControl == 0 || negocioIdControl == negocioIdLeido)
                             {
-                                id_control = idbuscar_nuevo;
+                                negocioIdControl = negocioIdLeido;
                                 
-                                if (idbuscar < 3)
+                                if (cantImagenes < 3)
                                 {
                                     lEntNegocios.Add(entNegGeneral);                                  
                                 }
 
-                                idbuscar++;
+                                cantImagenes++;
                               
                             }
                             else
                             {
-                                idbuscar = 0;
-                                id_control = idbuscar_nuevo;
+                                cantImagenes = 0;
+                                negocioIdControl = negocioIdLeido;
 
-                                if (idbuscar < 3)
+                                if (cantImagenes < 3)
                                 {
                                     lEntNegocios.Add(entNegGeneral);
                                 }
 
-                                idbuscar++;
+                                cantImagenes++;
                             }
 
 
@@ -1744,7 +1744,7 @@ namespace TelteNix
                     using (SqlCommand myCommand = new SqlCommand())
                     {
                         myCommand.Connection = conn;
-                        myCommand.CommandText = consultaVetasDiariaMensual;
+                        myCommand.CommandText = consultaVentasDiariaMensual;
                         myCommand.CommandType = CommandType.StoredProcedure;
                         myCommand.Parameters.Add("@NEGOCIO_ID", SqlDbType.Int).Value = negocioId;
                         myCommand.Parameters.Add("@ES_DIARIA", SqlDbType.Bit).Value = esDiaria;

@@ -11,7 +11,7 @@ namespace TelteNix
         public DatosPais()
         {
             // The instance is created and discarded; only its constructor's effects matter here.
-            Prelogin variableParaLLenarArchivo = new Prelogin("", "", "", "");
+            Prelogin prelogin = new Prelogin("", "", "", "");
         }
 
         public List<Pais> ConsultaPaises()

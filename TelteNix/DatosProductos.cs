@@ -20,9 +20,9 @@ namespace TelteNix
         private const string consultaProductosEstado = "sp_con_PRODUCTO_ESTADO";
         private const string eliminaProductos = "sp_del_PRODUCTOS";
         private const string consultaMasVendido = "sp_con_PRODUCTO_MAS_VENDIDOS";
-        private const string consultaPorductosBus = "sp_con_PRODUCTOS_BUQUEDA";
+        private const string consultaProductosBus = "sp_con_PRODUCTOS_BUQUEDA";
         private const string actualizaProductosEstado = "sp_upd_PRODUCTOS_ESTADO";
-        private const string actualizaProductosXlm = "sp_upd_PRODUCTOS_XML";
+        private const string actualizaProductosXml = "sp_upd_PRODUCTOS_XML";
         #endregion
 
 
@@ -188,7 +188,7 @@ namespace TelteNix
                     using (SqlCommand cmd = new SqlCommand())
                     {
                         cmd.Connection = conn;
-                        cmd.CommandText = consultaPorductosBus;
+                        cmd.CommandText = consultaProductosBus;
                         cmd.CommandType = CommandType.StoredProcedure;
 
                         cmd.Parameters.Add("@PROV_ID", SqlDbType.Int).Value = ProvId;
@@ -439,7 +439,7 @@ namespace TelteNix
                     using (SqlCommand cmd = new SqlCommand())
                     {
                         cmd.Connection = conn;
-                        cmd.CommandText = actualizaProductosXlm;
+                        cmd.CommandText = actualizaProductosXml;
                         cmd.CommandType = CommandType.StoredProcedure;
 
                         // The XML text is passed as a string under SqlDbType.Xml, so it must be

@@ -28,7 +28,7 @@ namespace TelteNix
         /// </summary>
         public List<Provincia> ConsultapProvincias(int PaisId)
         {
-            List<Provincia> listaPaises = new List<Provincia>();
+            List<Provincia> listaProvincias = new List<Provincia>();
             Complementos complementos = new Complementos();
 
             using (SqlConnection conn = new SqlConnection(complementos.ConnString()))
@@ -57,15 +57,15 @@ namespace TelteNix
                             // and the list comes back empty.
                             objProv.ProvinciaNombre = sqlReader["PROVINCIA_NOMBR"].ToString();
 
-                            listaPaises.Add(objProv);
+                            listaProvincias.Add(objProv);
                         }
                         sqlReader.Close();
                     }
-                    return listaPaises;
+                    return listaProvincias;
                 }
                 catch (Exception ex)
                 {
-                    return listaPaises;
+                    return listaProvincias;
                 }
             }
         }
